@@ -1,0 +1,104 @@
+using System.Collections.Generic;
+using System.Data;
+using Evdania.Kostra.Common;
+using Evdania.Libs.KOSTRA2020.Core;
+
+namespace AlvoRio.Data.AlvoRio.Data
+{
+
+    public class RegenwerteTabelle: EvdaniaResultTable
+    {
+        public RegenwerteTabelle() : base("Regenwerte")
+        {
+            
+        }
+
+        /// <summary>
+        /// Column names combine the group and the return period, e.g. Z and 2.5 years give "Z_2_5".
+        /// </summary>
+        public static string GetColumnName(Gruppe gruppe, Wiederkehrzeit wiederkehrzeit)
+        {
+            return gruppe.ToString() + GetIndex(wiederkehrzeit);
+        }
+
+
+        public void AddRows(System.Collections.Generic.IEnumerable<Dauer> lstDauerstufen)
+        {
+            foreach (var dauer in lstDauerstufen)
+            {
+                AddRow(dauer);
+            }
+        }
+
+        private void AddRow(Dauer dauer)
+        {
+            DataRow row = NewRow();
+            // Rows are keyed by the Dauerstufe text, which SetRegenwerte and GetSpende later look
+            // up.
+            UpdateValue(row, "Dauerstufe", dauer.ToString());
+
+            foreach (DataColumn dc in Columns)
+            {
+                if (dc.DataType == typeof(double))
+                {
+                    // Initialises every double column to 0 so that unset cells are not DBNull.
+                    UpdateValue(row, dc.ColumnName, 0.0);
+                }
+            }
+            Rows.Add(row);
+        }
+
+        public void SetRegenwerte(Dauer dauer, Wiederkehrzeit wiederkehrzeit, double spende, double hoehe )
+        {
+            DataRow row = FindRow("Dauerstufe", dauer.ToString());
+            if (row != null)
+            {
+                string index = GetIndex(wiederkehrzeit);
+                foreach (DataColumn dc in Columns)
+                {
+                    string columnName = dc.ColumnName;
+                    // Only Z and T columns are matched, so the ZxT branch below is never reached
+                    // through this condition.
+                    if ((columnName == Gruppe.Z.ToString() + index)
+                        || (columnName == Gruppe.T.ToString() + index))
+                    {
+                        if (columnName.StartsWith(Gruppe.ZxT.ToString()))
+                            UpdateValue(row, columnName, $"{hoehe:####0.0} {spende:####0.0}");
+                        else if (columnName.StartsWith(Gruppe.Z.ToString()))
+                            UpdateValue(row, columnName, hoehe);
+                        else if (columnName.StartsWith(Gruppe.T.ToString()))
+                            UpdateValue(row, columnName, spende);
+                        else
+                            Logger.Log.Warn(columnName + " kann nicht updated werden !");
+                    }
+                }
+            }
+        }
+
+        public double GetSpende(Dauer dauer, Wiederkehrzeit wiederkehrzeit)
+        {
+            // -1 is returned when the row or column is missing.
+            double retVal = -1;
+            var row = FindRow("Dauerstufe", dauer.ToString());
+            if (row != null)
+            {
+                var colName = GetColumnName(Gruppe.T, wiederkehrzeit);
+                var col = FindColumn(colName);
+                if (col != null)
+                    ReadValue(row, col, ref retVal);
+                else
+                    Logger.Log.Warn(colName + " in Tabelle nicht gefunden");
+            }
+            return retVal;
+        }
+
+        private static string GetIndex(Wiederkehrzeit wiederkehrzeit)
+        {
+            // Up to three decimals, with a comma changed to an underscore because German culture
+            // formats 2.5 as "2,5"; 100 years gives "_100".
+            var indexString = string.Format("{0:0.###}", wiederkehrzeit.Jahre);
+            return "_" + indexString.Replace(',', '_');
+        }
+    }
+
+}
