@@ -3,6 +3,7 @@ using Evdania.Libs.KOSTRA2020.Core;
 using Evdania.Libs.KOSTRA2020.Core.Enums;
 using Evdania.Libs.KOSTRA2020.Core.Location;
 using AlvoRio.Data;
+using Evdania.Kostra.AlvoRio;
 using NetTopologySuite.Geometries;
 using System.Collections.Generic;
 using System.Drawing;
@@ -342,7 +343,7 @@ namespace Evdania.Kostra.Bericht
             // together or neither does.
             if (DIN1986Params is not null &&
                 DIN1986Params.Zuschlag !=
-                EDIN1986Zuschlag.BasierendAufGewähltenParametern && !isToleranzPage)
+                EDIN1986Zuschlag.KeinZuschlag && !isToleranzPage)
             {
                 rt.Cells[i, 0].Text = "Zuschlag";
                 rt.Cells[i, 1].Text = ":";
@@ -357,7 +358,7 @@ namespace Evdania.Kostra.Bericht
 
             if (DIN1986Params is not null &&
                 DIN1986Params.Zuschlag !=
-                EDIN1986Zuschlag.BasierendAufGewähltenParametern && !isToleranzPage)
+                EDIN1986Zuschlag.KeinZuschlag && !isToleranzPage)
             {
                 RenderText douZuschlag = new RenderText
                 {

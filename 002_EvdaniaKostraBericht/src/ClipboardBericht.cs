@@ -1,5 +1,5 @@
 using Evdania.Kostra.Common;
-using Evdania.Kostra.Common.Logger;
+using static Evdania.Kostra.Common.Logger;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -53,10 +53,10 @@ namespace Evdania.Kostra.Bericht
         private void CreateFill()
         {
             int numberOfParagraphs = 3;
-            // When no surcharge block is printed (params null or Zuschlag None), three extra blank
+            // When no surcharge block is printed (params null or Zuschlag KeinZuschlag), three extra blank
             // paragraphs are added. This keeps the Grunddaten block at roughly the same height on
             // the page either way.
-            if(DIN1986Params == null || DIN1986Params.Zuschlag == DataContract.Enums.EDIN1986Zuschlag.None)
+            if(DIN1986Params == null || DIN1986Params.Zuschlag == DataContract.Enums.EDIN1986Zuschlag.KeinZuschlag)
             {
                 numberOfParagraphs = numberOfParagraphs + 3;
             }
@@ -128,7 +128,7 @@ namespace Evdania.Kostra.Bericht
             renderTable.Cells[rowCount, 2].Text = MBemerkung;
             rowCount++;
 
-            if(DIN1986Params != null && DIN1986Params.Zuschlag != DataContract.Enums.EDIN1986Zuschlag.None)
+            if(DIN1986Params != null && DIN1986Params.Zuschlag != DataContract.Enums.EDIN1986Zuschlag.KeinZuschlag)
             {
                 renderTable.Cells[rowCount, 0].Text = "Zuschlag";
                 renderTable.Cells[rowCount, 1].Text = ":";
@@ -144,7 +144,7 @@ namespace Evdania.Kostra.Bericht
 
             // This note is printed only when a surcharge is active. It must stay in step with the
             // same condition in CreateFill and in the metadata row above.
-            if(DIN1986Params != null && DIN1986Params.Zuschlag != DataContract.Enums.EDIN1986Zuschlag.None)
+            if(DIN1986Params != null && DIN1986Params.Zuschlag != DataContract.Enums.EDIN1986Zuschlag.KeinZuschlag)
             {
                 RenderText text = new RenderText();
                 text.Style.Font = FontUeberschrift3;

@@ -119,7 +119,7 @@ namespace Evdania.Kostra.Bericht
 
             // The surcharge row and the note below it use the same condition and are shown only on
             // the normal page, not on the tolerance page.
-            if (DIN1986Params != null && DIN1986Params.Zuschlag != EDIN1986Zuschlag.Ohne && !isToleranzPage)
+            if (DIN1986Params != null && DIN1986Params.Zuschlag != EDIN1986Zuschlag.KeinZuschlag && !isToleranzPage)
             {
                 table.Cells[i, 0].Text = "Zuschlag";
                 table.Cells[i, 1].Text = ":";
@@ -132,7 +132,7 @@ namespace Evdania.Kostra.Bericht
             // Tabelle schreiben
             document.Body.Children.Add(table);
 
-            if (DIN1986Params != null && DIN1986Params.Zuschlag != EDIN1986Zuschlag.Ohne && !isToleranzPage)
+            if (DIN1986Params != null && DIN1986Params.Zuschlag != EDIN1986Zuschlag.KeinZuschlag && !isToleranzPage)
             {
                 //metadata text
                 RenderText text = new RenderText();

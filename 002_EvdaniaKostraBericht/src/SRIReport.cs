@@ -88,7 +88,7 @@ namespace Evdania.Kostra.Bericht
             // Three blank lines, or six without a surcharge, push the following content to a fixed
             // vertical position. The inline note says this is done so that the page starts with 8
             // table rows.
-            if (DIN1986Params == null || DIN1986Params.Zuschlag == EDIN1986Zuschlag.Ohne) // damit es mit 8 Tabellenzeilen beginnt, ist das alles leider zur Anzeige notwendig?!
+            if (DIN1986Params == null || DIN1986Params.Zuschlag == EDIN1986Zuschlag.KeinZuschlag) // damit es mit 8 Tabellenzeilen beginnt, ist das alles leider zur Anzeige notwendig?!
                 anzZeileb += 3;
             for (int i = 0; i < anzZeileb; i++)
             {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using AlvoRio.Data.KostraClasses;
+using Evdania.Kostra.AlvoRio;
 using NetTopologySuite.Geometries;
 
 namespace AlvoRio.Data

@@ -23,10 +23,9 @@ namespace AlvoRio.Data
         public System.Windows.Media.Color Farbe { get; set; }
 
         /// <summary>
-        /// Pads only the column to three digits, e.g. row 12, column 7 gives "12007"; keys can be
-        /// ambiguous if a column exceeds 999.
+        /// Pads row and column to three digits like INDEX_RC, e.g. row 12, column 7 gives "012007".
         /// </summary>
-        public static string GetKey(int Zeile, int Spalte) => $"{Zeile}{Spalte:D3}";
+        public static string GetKey(int Zeile, int Spalte) => $"{Zeile:D3}{Spalte:D3}";
         public string Key => GetKey(Zeile, Spalte);
 
         public string DisplayText => $"Zeile {Zeile:000}, Spalte {Spalte:000} (INDEX_RC {Zeile:000}{Spalte:000})";

@@ -1,4 +1,3 @@
-using Evdania.Kostra.Data;
 using Evdania.Kostra.AlvoRio.Properties;
 using Evdania.Libs.KOSTRA2020;
 using Evdania.Libs.KOSTRA2020.Core;

@@ -54,7 +54,7 @@ namespace Evdania.Kostra.AlvoRio
         #region Rasterfelder
         public System.Collections.Generic.Dictionary<string, RasterZelle> Rasterfelder { get; private set; }
 
-        public RasterZelle GetRasterfeldVonLAEA(GeoAPI.Geometries.Coordinate pLAEA)
+        public RasterZelle GetRasterfeldVonLAEA(NetTopologySuite.Geometries.Coordinate pLAEA)
         {
             // vereinfachtes Verfahren zur effizienten Bestimmung des passenden Rasterfeldes
             double minDistance = double.MaxValue;

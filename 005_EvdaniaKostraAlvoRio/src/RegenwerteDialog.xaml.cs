@@ -102,10 +102,10 @@ namespace Evdania.Kostra.AlvoRio
             _kostra = kostra;
             _kostraLocationProvider = kostraLocationProvider;
             // _din1986params stays null unless the surcharge setting is on and a surcharge other
-            // than Kein is configured. Passing null to GetNiederschlagsMatrixCustom is what yields
+            // than KeinZuschlag is configured. Passing null to GetNiederschlagsMatrixCustom is what yields
             // values without a surcharge throughout this dialog.
             if (Properties.Settings.Default.ZuschlagAnwendenTabelle
-                && Properties.Settings.Default.Din1986Params.Zuschlag != EDIN1986Zuschlag.Kein)
+                && Properties.Settings.Default.Din1986Params.Zuschlag != EDIN1986Zuschlag.KeinZuschlag)
             {
                 _din1986params = Properties.Settings.Default.Din1986Params;
             }

@@ -236,11 +236,11 @@ namespace Evdania.Kostra.AlvoRio
             {
                 if (_zeigeHN)
                 {
-                    AddSpaltenBeschreibung(wiederkehrzeit, Gruppe.Gruppe1);
+                    AddSpaltenBeschreibung(wiederkehrzeit, Gruppe.Hoehe);
                 }
                 if (_zeigeRN)
                 {
-                    AddSpaltenBeschreibung(wiederkehrzeit, Gruppe.Gruppe2);
+                    AddSpaltenBeschreibung(wiederkehrzeit, Gruppe.Spende);
                 }
             }
         }

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Xml.Serialization;
 using Evdania.Kostra.Common;
-using Evdania.Kostra.Data;
 using Evdania.Libs.KOSTRA2020.Core;
 
 namespace Evdania.Kostra.AlvoRio

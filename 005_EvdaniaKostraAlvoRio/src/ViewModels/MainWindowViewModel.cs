@@ -11,8 +11,7 @@ using System.Windows;
 
 using Evdania.Gis.WebMaps;
 using Evdania.Kostra.Common;
-using Evdania.Kostra.Common.Helpers;
-using Evdania.Kostra.Common.Logger;
+using static Evdania.Kostra.Common.Logger;
 using Evdania.Kostra.AlvoRio.Annotations;
 using Evdania.Kostra.AlvoRio.Common;
 using Evdania.Kostra.AlvoRio.Enums;
@@ -22,7 +21,6 @@ using Evdania.Libs.KOSTRA2020;
 using Evdania.Libs.KOSTRA2020.Core;
 using Evdania.Libs.KOSTRA2020.Core.Location;
 using AlvoRio.Data;
-using AlvoRio.ViewModels;
 using NetTopologySuite.Geometries;
 using MessageBox = System.Windows.MessageBox;
 

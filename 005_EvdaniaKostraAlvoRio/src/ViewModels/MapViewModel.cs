@@ -1,7 +1,6 @@
 using DotSpatial.Data;
 using Evdania.Gis.WebMaps;
 using Evdania.Kostra.AlvoRio;
-using Evdania.Kostra.Data;
 using Evdania.Libs.KOSTRA2020.Core;
 using AlvoRio.Data;
 using NetTopologySuite.Geometries;

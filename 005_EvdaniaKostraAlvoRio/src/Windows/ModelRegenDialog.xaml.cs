@@ -19,7 +19,6 @@ using Evdania.ImportExport.MD;
 using Evdania.Kostra.Bericht;
 using Evdania.Kostra.Common;
 using Evdania.Kostra.AlvoRio.Common;
-using Evdania.Kostra.AlvoRio.Controls.Diagramme;
 using Evdania.Kostra.AlvoRio.Properties;
 using Evdania.Kostra.AlvoRio.ViewModels;
 using Evdania.Libs.KOSTRA2020;
@@ -27,7 +26,6 @@ using Evdania.Libs.KOSTRA2020.Core;
 using Evdania.Libs.KOSTRA2020.Core.Enums;
 using Evdania.Libs.KOSTRA2020.Core.Location;
 using AlvoRio.Data;
-using AlvoRio.Inhalt;
 using Dauer = Evdania.Libs.KOSTRA2020.Core.Dauer;
 using MouseWheelEventArgs = System.Windows.Input.MouseWheelEventArgs;
 using MessageBox = System.Windows.MessageBox;
@@ -69,9 +67,9 @@ namespace Evdania.Kostra.AlvoRio.Windows
             m_parameter = new ModellregenCalculationParams(kostra, kostraLocationProvider, location);
             m_parameter.PropertyChanged += CalculationParamsChanged;
             // Surcharge parameters are taken only when the setting is on and the surcharge is not
-            // Ohne. Otherwise _din1986Params stays null, and null is passed to the calculator and
+            // KeinZuschlag. Otherwise _din1986Params stays null, and null is passed to the calculator and
             // the report.
-            if (Settings.Default.ZuschlagAnwendenModellregen && Settings.Default.Din1986Params.Zuschlag != EDIN1986Zuschlag.Ohne) _din1986Params = Settings.Default.Din1986Params;
+            if (Settings.Default.ZuschlagAnwendenModellregen && Settings.Default.Din1986Params.Zuschlag != EDIN1986Zuschlag.KeinZuschlag) _din1986Params = Settings.Default.Din1986Params;
 
             if (Settings.Default.ZuschlagAnwendenModellregen && _din1986Params != null)
             {

@@ -96,7 +96,7 @@ namespace Evdania.Kostra.AlvoRio.Windows
             // be decided before GetDINTabelle runs, because every cell of the DIN table is
             // computed with it. The same value, possibly null, goes to the report and both XML
             // writers.
-            if (Settings.Default.Din1986Params.Zuschlag != EDIN1986Zuschlag.Kein)
+            if (Settings.Default.Din1986Params.Zuschlag != EDIN1986Zuschlag.KeinZuschlag)
             {
                 _din1986params = Settings.Default.Din1986Params;
             }

@@ -1,6 +1,5 @@
 using AlvoRio.Data;
 using Evdania.Kostra.Common;
-using Evdania.Kostra.Data;
 using Evdania.Kostra.Bericht;
 using Evdania.Kostra.AlvoRio.Common;
 using Evdania.Kostra.AlvoRio.ViewModels;

@@ -14,7 +14,7 @@ namespace AlvoRio.Data.AlvoRio.Data
         }
 
         /// <summary>
-        /// Column names combine the group and the return period, e.g. Z and 2.5 years give "Z_2_5".
+        /// Column names combine the group and the return period, e.g. Hoehe and 2.5 years give "Hoehe_2_5".
         /// </summary>
         public static string GetColumnName(Gruppe gruppe, Wiederkehrzeit wiederkehrzeit)
         {
@@ -57,16 +57,16 @@ namespace AlvoRio.Data.AlvoRio.Data
                 foreach (DataColumn dc in Columns)
                 {
                     string columnName = dc.ColumnName;
-                    // Only Z and T columns are matched, so the ZxT branch below is never reached
+                    // Only Hoehe and Spende columns are matched, so the Beschreibung branch below is never reached
                     // through this condition.
-                    if ((columnName == Gruppe.Z.ToString() + index)
-                        || (columnName == Gruppe.T.ToString() + index))
+                    if ((columnName == Gruppe.Hoehe.ToString() + index)
+                        || (columnName == Gruppe.Spende.ToString() + index))
                     {
-                        if (columnName.StartsWith(Gruppe.ZxT.ToString()))
+                        if (columnName.StartsWith(Gruppe.Beschreibung.ToString()))
                             UpdateValue(row, columnName, $"{hoehe:####0.0} {spende:####0.0}");
-                        else if (columnName.StartsWith(Gruppe.Z.ToString()))
+                        else if (columnName.StartsWith(Gruppe.Hoehe.ToString()))
                             UpdateValue(row, columnName, hoehe);
-                        else if (columnName.StartsWith(Gruppe.T.ToString()))
+                        else if (columnName.StartsWith(Gruppe.Spende.ToString()))
                             UpdateValue(row, columnName, spende);
                         else
                             Logger.Log.Warn(columnName + " kann nicht updated werden !");
@@ -82,7 +82,7 @@ namespace AlvoRio.Data.AlvoRio.Data
             var row = FindRow("Dauerstufe", dauer.ToString());
             if (row != null)
             {
-                var colName = GetColumnName(Gruppe.T, wiederkehrzeit);
+                var colName = GetColumnName(Gruppe.Spende, wiederkehrzeit);
                 var col = FindColumn(colName);
                 if (col != null)
                     ReadValue(row, col, ref retVal);

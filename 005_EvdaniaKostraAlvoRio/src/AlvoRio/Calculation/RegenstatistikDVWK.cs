@@ -1,4 +1,3 @@
-using Evdania.Basestructures;
 using Evdania.Libs.KOSTRA2020.Core;
 using System;
 using System.Collections.Generic;
