@@ -299,7 +299,7 @@ namespace Evdania.Kostra.Bericht
             rt.RowSizingMode = TableSizingModeEnum.Auto;
 
             // Größen der Spalten
-            double widthLeftValue = document.PageLayout.PageSettings.Width.Value - document.PageLayout.PageSettings.LeftMargin.Value - document.PageLayout.PageSettings.RightMargin.Value;
+            double widthLeftValue = document.PageLayout.PageSettings.Width.Value - (document.PageLayout.PageSettings.LeftMargin.Value * 10) - (document.PageLayout.PageSettings.RightMargin.Value * 10);
 
             double colFirstWidth = 35.5;
             double colSecondWidth = 2;

@@ -48,6 +48,19 @@ namespace Evdania.Kostra.Bericht
             document.Export(strDateiName, ExportProviders.PdfExportProvider);
         }
 
+        /// <summary>
+        /// Der Bericht ohne Diagramm und Tabelle: Kopf, Titel, Metadaten und Fußzeile.
+        /// </summary>
+        public override void CreateEinseitig(string strDateiName)
+        {
+            CreatePageHeader();
+            CreateTitle("Modellregen", string.Empty);
+            CreateMetaData();
+            CreatePageFooter(true);
+            document.Generate();
+            document.Export(strDateiName, ExportProviders.PdfExportProvider);
+        }
+
         protected override void CreateMetaData(bool isToleranzPage = false)
         {
             RenderTable table = new RenderTable();
@@ -57,9 +70,8 @@ namespace Evdania.Kostra.Bericht
             table.Width = Unit.Auto;
             table.ColumnSizingMode = TableSizingModeEnum.Manual;
             table.RowSizingMode = TableSizingModeEnum.Manual;
-            // Unlike SRIReport, the margins are subtracted here without the factor 10, so the unit
-            // of breite depends on the PageSettings units.
-            double pageWidth = document.PageLayout.PageSettings.Width.Value - document.PageLayout.PageSettings.LeftMargin.Value - document.PageLayout.PageSettings.RightMargin.Value;
+            // As in SRIReport, the margins in cm are converted to millimetres like the page width.
+            double pageWidth = document.PageLayout.PageSettings.Width.Value - (document.PageLayout.PageSettings.LeftMargin.Value * 10) - (document.PageLayout.PageSettings.RightMargin.Value * 10);
             double breitesenkSpalte = 35.5;
             double breiteklea = 2;
             // Two label/value pairs share the width, so each value column gets half the page minus

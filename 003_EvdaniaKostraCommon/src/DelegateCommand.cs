@@ -23,7 +23,9 @@ namespace Evdania.Kostra.Common
 
         public event EventHandler CanExecuteChanged;
 
-        public bool CanExecute(object parameter) => _canExecute == null || _canExecute();
+        public bool CanExecute(object parameter) => CanExecute();
+
+        public bool CanExecute() => _canExecute == null || _canExecute();
 
         public void Execute(object parameter) => _execute();
 

@@ -20,7 +20,7 @@ namespace Evdania.Kostra.Common
         /// <summary>
         /// Dateiversion des Programms
         /// </summary>
-        public static string AssemblyFileVersion => FileVersionInfo.GetVersionInfo((Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).Location).FileVersion;
+        public static Version AssemblyFileVersion => new Version(FileVersionInfo.GetVersionInfo((Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).Location).FileVersion);
     }
 
     /// <summary>

@@ -6,6 +6,8 @@ namespace AlvoRio.Data
     public interface IKostraRaster
     {
         RasterZelle GetRasterfeld(string key);
+
+        bool IsValidRasterfeldCoord(string key);
     }
 
     /// <summary>

@@ -117,6 +117,14 @@ namespace Evdania.Kostra.AlvoRio
             return Rasterfelder.Values.ToList();
         }
 
+        /// <summary>
+        /// Die Rasterfelder, deren Fläche den Ausschnitt schneidet
+        /// </summary>
+        public System.Collections.Generic.List<RasterZelle> GetRasterfelder(NetTopologySuite.Geometries.Envelope envelope)
+        {
+            return Rasterfelder.Values.Where(rz => rz.Polygon.EnvelopeInternal.Intersection(envelope).Area > 0).ToList();
+        }
+
         public bool IsValidRasterfeldCoord(string key)
         {
             return Rasterfelder.ContainsKey(key);

@@ -168,6 +168,11 @@ namespace C1.C1Preview
             Text = text;
         }
 
+        public RenderText(string text, AlignHorzEnum textAlignHorz) : this(text)
+        {
+            Style.TextAlignHorz = textAlignHorz;
+        }
+
         public string Text { get; set; }
 
         internal override void WriteText(StringBuilder text)
@@ -228,6 +233,8 @@ namespace C1.C1Preview
     {
         public string Text { get; set; }
         public Style Style { get; } = new Style();
+        public Style CellStyle => Style;
+        public RenderArea Area => (RenderArea)(RenderObject ??= new RenderArea());
         public int SpanRows { get; set; } = 1;
         public int SpanCols { get; set; } = 1;
         public RenderObject RenderObject { get; set; }

@@ -119,6 +119,23 @@ namespace DotSpatial.Data
 
         public void UpdateExtent() => extent = null;
 
+        public void InvalidateVertices()
+        {
+        }
+
+        public void InitializeVertices()
+        {
+        }
+
+        public void RemoveShapeAt(int index)
+        {
+            if (index >= Features.Count)
+                return;
+            DataTable.Rows.Remove(Features[index].DataRow);
+            Features.RemoveAt(index);
+            extent = null;
+        }
+
         private Extent UpdatedExtent()
         {
             var envelope = new Envelope();

@@ -20,6 +20,7 @@ using AlvoRio.Data;
 using Evdania.Gis.WebMaps;
 using Evdania.Libs.KOSTRA2020.Core;
 using NetTopologySuite.Geometries;
+using Location = AlvoRio.Data.Location;
 using Application = System.Windows.Application;
 using Coordinate = NetTopologySuite.Geometries.Coordinate;
 using GeoMouseArgs = DotSpatial.Controls.GeoMouseArgs;
@@ -243,7 +244,7 @@ namespace Evdania.Kostra.AlvoRio.Map
             ortslagenLayer.IsVisible = false;
             ortslagenLayer.ShowLabels = true;
             ortslagenLayer.Projection = _projection;
-            ortslagenLayer.Symbology = SymbolHelper.GetOrteLayerSymbology(ortsStufe: 0, isOrtsteil:true);
+            ortslagenLayer.Symbology = SymbolHelper.GetOrteLayerSymbology(ortsstufe: 0, ortslage:true);
 
             SetDynamicVisibility(ortslagenLayer, 50000);
 

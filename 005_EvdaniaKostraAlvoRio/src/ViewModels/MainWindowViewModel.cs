@@ -22,6 +22,7 @@ using Evdania.Libs.KOSTRA2020.Core;
 using Evdania.Libs.KOSTRA2020.Core.Location;
 using AlvoRio.Data;
 using NetTopologySuite.Geometries;
+using Location = AlvoRio.Data.Location;
 using MessageBox = System.Windows.MessageBox;
 
 namespace Evdania.Kostra.AlvoRio.ViewModels
@@ -416,7 +417,7 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
             {
                 this.Location = multiLocation;
             }
-            else
+            else if (multiLocation != null)
             {
                 MessageBox.Show(@"Die Anzahl von maximal 50 ausgewählten Rasterfeldern wurde überschritten. Bitte verkleinern Sie den Auswahlbereich.");
             }
@@ -847,7 +848,7 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
             // The assistant runs on a pool thread. ConfigureAwait(true) makes the continuation,
             // with its message and exit, run on the captured UI context. A true result means the
             // licence changed and the program must restart.
-            Task.Factory.StartNew(() => result = LizenzManager.Instance.StartAssistent(null)).ConfigureAwait(true).GetAwaiter().OnCompleted(() =>
+            Task.Factory.StartNew(() => result = LizenzManager.Instance.StartAssistent(args: null)).ConfigureAwait(true).GetAwaiter().OnCompleted(() =>
             {
                 if (!result)
                 {

@@ -236,7 +236,7 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
             }
 
             ModellRegenTabelle modellRegenTabelle = new ModellRegenTabelle();
-            ModellregenCalculationParams calculationParameters = new ModellregenCalculationParams(this._kostra, kostraLocationProvider)
+            ModellregenCalculationParams calculationParameters = new ModellregenCalculationParams(this._kostra, kostraLocationProvider, null)
             {
                 Dauer = this.AusgewaehlteDauerstufe,
                 Wiederkehrzeit = this.AusgewaehlteWiederkehrzeit,
@@ -246,8 +246,8 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
             ModellregenCalculator calculator = new ModellregenCalculator(modellRegenTabelle, calculationParameters, din1986Params);
             calculator.Calculate();
 
-            // withDin1986 is false here even when din1986Params is applied.
-            string file = ReportFilenameGenerator.GetFileName("dat", kostraLocationProvider.ZeilenIndex, kostraLocationProvider.SpaltenIndex, this.AusgewaehlteDauerstufe, this.AusgewaehlteWiederkehrzeit, withDin1986: false);
+            // isDIN1986 is false here even when din1986Params is applied.
+            string file = ReportFilenameGenerator.GetFileName("dat", kostraLocationProvider.ZeilenIndex, kostraLocationProvider.SpaltenIndex, this.AusgewaehlteDauerstufe, this.AusgewaehlteWiederkehrzeit, null, isDIN1986: false);
 
             List<string> list = new List<string>
                                     {
@@ -458,8 +458,9 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
                 kostraLocationProvider,
                 durationsList,
                 periodsList,
-                useDIN1986: din1986Params,
-                remark: Bemerkung);
+                ort: null,
+                strBemerkung: Bemerkung,
+                din1986Params: din1986Params);
 
             // The map is added only when the setting asks for it and the online service is active.
             if (Properties.Settings.Default.BerichtKarteErzeugen && _mwvm.OnlinedienstAktiv)
@@ -473,7 +474,7 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
             // cell and reports nothing.
             try
             {
-                string outfile = ReportFilenameGenerator.GetFileName("pdf", kostraLocationProvider.ZeilenIndex, kostraLocationProvider.SpaltenIndex);
+                string outfile = ReportFilenameGenerator.GetFileName("pdf", kostraLocationProvider.ZeilenIndex, kostraLocationProvider.SpaltenIndex, null, null, null, isDIN1986: false);
                 report.CreateDreiseitig(Path.Combine(path, outfile));
             }
             catch
@@ -494,17 +495,17 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
             
             // Built outside the try block. For a format GetExt does not know, the extension is ""
             // and neither branch below writes a file.
-            string outfile = ReportFilenameGenerator.GetFileName(GetExt(SelectedXMLFormat), kostraLocationProvider.ZeilenIndex, kostraLocationProvider.SpaltenIndex); 
+            string outfile = ReportFilenameGenerator.GetFileName(GetExt(SelectedXMLFormat), kostraLocationProvider.ZeilenIndex, kostraLocationProvider.SpaltenIndex, null, null, null, isDIN1986: false); 
             try
             {
                 if (SelectedXMLFormat == EXMLExport.FormatLegacy)
                 {
-                    var writer = new AlvoRio2010StyleXMLWriter(tableMittel, kostraLocationProvider, durationsList, periodsList, useDIN1986: din1986Params, remark: Bemerkung);
+                    var writer = new AlvoRio2010StyleXMLWriter(tableMittel, kostraLocationProvider, durationsList, periodsList, location: null, din1986Params: din1986Params, description: Bemerkung);
                     writer.WriteXmlFile(Path.Combine(path, outfile));
                 }
                 else if (SelectedXMLFormat == EXMLExport.FormatKOSTRA2020)
                 {
-                    var writer = new AlvoRio2020StyleXMLWriter(tableMittel, kostraLocationProvider, durationsList, periodsList, useDIN1986: din1986Params, remark: Bemerkung);
+                    var writer = new AlvoRio2020StyleXMLWriter(tableMittel, kostraLocationProvider, durationsList, periodsList, location: null, din1986Params: din1986Params, description: Bemerkung);
                     writer.WriteXmlFile(Path.Combine(path, outfile));
                 }
             }
@@ -542,7 +543,7 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
             // This table is always computed without surcharge parameters.
             KOSTRATabelle unteresKonfidenzIntervall = _kostra.GetNiederschlagsMatrixCustom(Dauer.DEFAULT_DAUERSTUFEN_41, Wiederkehrzeit.DEFAULT_WIEDERKEHRZEITEN_41, kostraLocationProvider, null);
 
-            var report = new Din1986Report(table, unteresKonfidenzIntervall, kostraLocationProvider, remark: Bemerkung, din1986Params: din1986Params);
+            var report = new Din1986Report(table, unteresKonfidenzIntervall, kostraLocationProvider, location: null, strBemerkung: Bemerkung, din1986Params: din1986Params);
             if (Properties.Settings.Default.BerichtKarteErzeugen && this._mwvm.OnlinedienstAktiv)
             {
                 report.KostraRaster = this._mwvm.KostraRaster;
@@ -552,7 +553,7 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
 
             try
             {
-                string outfile = ReportFilenameGenerator.GetFileName("pdf", kostraLocationProvider.ZeilenIndex, kostraLocationProvider.SpaltenIndex, withDin1986: true);
+                string outfile = ReportFilenameGenerator.GetFileName("pdf", kostraLocationProvider.ZeilenIndex, kostraLocationProvider.SpaltenIndex, null, null, null, isDIN1986: true);
                 report.CreateEinseitig(Path.Combine(path, outfile));
             }
             catch
@@ -573,18 +574,18 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
 
             KOSTRATabelle table = GetDINTabelle(this._kostra, kostraLocationProvider, din1986Params);
             // The file name is computed before the try block, so a failure here is not swallowed.
-            string outfile = ReportFilenameGenerator.GetFileName(GetExt(SelectedXMLFormat), kostraLocationProvider.ZeilenIndex, kostraLocationProvider.SpaltenIndex, withDin1986: true);
+            string outfile = ReportFilenameGenerator.GetFileName(GetExt(SelectedXMLFormat), kostraLocationProvider.ZeilenIndex, kostraLocationProvider.SpaltenIndex, null, null, null, isDIN1986: true);
 
             try
             {
                 if (SelectedXMLFormat == EXMLExport.FormatLegacy)
                 {
-                    var writer = new AlvoRio2010StyleXMLWriter(table, kostraLocationProvider, durationsList, periodsList, useDIN1986: din1986Params, remark: Bemerkung, din1986Applied: true);
+                    var writer = new AlvoRio2010StyleXMLWriter(table, kostraLocationProvider, durationsList, periodsList, location: null, din1986Params: din1986Params, description: Bemerkung, fromDIN1986Dialog: true);
                     writer.WriteXmlFile(Path.Combine(path, outfile));
                 }
                 else if (SelectedXMLFormat == EXMLExport.FormatKOSTRA2020)
                 {
-                    var writer = new AlvoRio2020StyleXMLWriter(table, kostraLocationProvider, durationsList, periodsList, useDIN1986: din1986Params, remark: Bemerkung, din1986Applied: true);
+                    var writer = new AlvoRio2020StyleXMLWriter(table, kostraLocationProvider, durationsList, periodsList, location: null, din1986Params: din1986Params, description: Bemerkung, fromDIN1986Dialog: true);
                     writer.WriteXmlFile(Path.Combine(path, outfile));
                 }
             }

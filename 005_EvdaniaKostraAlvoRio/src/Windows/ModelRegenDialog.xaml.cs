@@ -330,7 +330,7 @@ namespace Evdania.Kostra.AlvoRio.Windows
             try
             {
                 datExporter.WriteFile();
-                MessageBox.Show(string.Format(Resources.DateiGeschrieben, saveDialog.FileName));
+                MessageBox.Show(string.Format(Properties.Resources.DateiGeschrieben, saveDialog.FileName));
             }
             catch (Exception ex)
             {

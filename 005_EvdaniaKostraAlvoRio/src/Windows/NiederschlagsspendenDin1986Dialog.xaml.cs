@@ -412,7 +412,7 @@ namespace Evdania.Kostra.AlvoRio.Windows
                     txtOrtsname.Text,
                     _din1986params,
                     txtBemerkung.Text,
-                    useDeprecatedDauerstufen: true);
+                    fromDIN1986Dialog: true);
                 // A confirmation appears only when WriteXmlFile returns true.
                 if (xmlWriter.WriteXmlFile(dateiname))
                 {
