@@ -829,6 +829,7 @@ namespace Evdania.Kostra.AlvoRio.Map
             // Choosing the active service again turns it off. Null always ends offline. Defaults
             // are then reapplied, overriding the user's layer toggles.
             m_onlinedienst = (m_onlinedienst == onlinedienst) ? null : onlinedienst;
+            m_ViewModel.KartenthemaOnlinedienst = m_onlinedienst;
             InitBasemap();
             SetDefaultLayerStates();
         }
@@ -849,9 +850,9 @@ namespace Evdania.Kostra.AlvoRio.Map
 
         private void ToggleKostraKartenthema(dynamic item2)
         {
-            // Karte must match one of the labels exactly, umlauts included. Other values do
+            // Kartenthema must match one of the labels exactly, umlauts included. Other values do
             // nothing.
-            var kartenthema = (string)item2.Karte;
+            var kartenthema = (string)item2.Kartenthema;
 
             switch (kartenthema)
             {

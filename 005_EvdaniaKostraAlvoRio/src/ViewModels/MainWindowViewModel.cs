@@ -247,7 +247,7 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
 
             // This is set last, after every handler is attached, so the change propagates through
             // the wired objects.
-            this._ribbonViewModel.KoordinatenSystemProperty = KoordinatenSystem.Wgs84;
+            this._ribbonViewModel.KoordinatenSystemProperty = KoordinatenSystem.Geo;
         }
 
         private void _ribbonViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -504,7 +504,7 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
                         //Rechtswert = Ostwert
                         return "Rechtswert (m)";
                     case KoordinatenSystem.Geo:
-                        return "Länge (phi)";
+                        return "Länge (lambda)";
                     case KoordinatenSystem.ZEILE_SPALTE:
                         return "Zeile";
                     case KoordinatenSystem.INDEX_RC:
@@ -596,7 +596,7 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
                         //Hochwert = Nordwert
                         return "Hochwert (m)";
                     case KoordinatenSystem.Geo:
-                        return "Breite (lambda)";
+                        return "Breite (phi)";
                     case KoordinatenSystem.ZEILE_SPALTE:
                         return "Spalte";
                     default:

@@ -236,7 +236,7 @@ namespace Evdania.Kostra.AlvoRio.Windows
             var lb = sender as ListBox;
             switch (e.Key)
             {
-                case Key.Up:
+                case Key.Down:
                     // MoveCurrentToNext returns false once past the end, so the position is
                     // clamped to the last item rather than wrapped.
                     if (!lb.Items.MoveCurrentToNext())
@@ -245,7 +245,7 @@ namespace Evdania.Kostra.AlvoRio.Windows
                     }
 
                     break;
-                case Key.Down:
+                case Key.Up:
                     if (!lb.Items.MoveCurrentToPrevious())
                     {
                         lb.Items.MoveCurrentToFirst();
