@@ -429,9 +429,9 @@ namespace Evdania.Kostra.Bericht
                         if(DIN1986Params != null && DIN1986Params.Zuschlag == DataContract.Enums.EDIN1986Zuschlag.Zuschlag)
                         {
                             // With a surcharge, the percentage comes from Faktor and not from the
-                            // data, and it is truncated toward zero by the int cast. For example,
-                            // Faktor 1.2 gives 20, and 1.155 gives 15.
-                            toleranzUC = (int)((DIN1986Params.Faktor - 1.0) * 100);
+                            // data, rounded to whole percent. For example, Faktor 1.2 gives 20, and
+                            // 1.155 gives 16.
+                            toleranzUC = (int)System.Math.Round((DIN1986Params.Faktor - 1.0) * 100);
                         }
                         else
                         {

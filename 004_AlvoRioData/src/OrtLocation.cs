@@ -63,7 +63,7 @@ namespace AlvoRio.Data
 
         public bool OrtsnameMatchExpression(string pattern)
         {
-            return System.Text.RegularExpressions.Regex.Match(Name, pattern, RegexOptions.IgnoreCase).Success;
+            return System.Text.RegularExpressions.Regex.Match(Name, Regex.Escape(pattern), RegexOptions.IgnoreCase).Success;
         }
 
         public bool OrtMatchesTypeExpression(bool suchenInOrtslagen)

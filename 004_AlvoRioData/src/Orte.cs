@@ -63,9 +63,7 @@ namespace AlvoRio.Data
 
         public List<OrtLocation> GetOrte(string pattern, bool suchenInOrtslagen)
         {
-            // pattern is interpreted as a case-insensitive regular expression, so regex
-            // metacharacters in user input change the match and an invalid pattern throws
-            // ArgumentException.
+            // pattern is matched case-insensitively as literal text anywhere in the name.
             var selection = this.Where(ort => ort.OrtsnameMatchExpression(pattern) && ort.OrtMatchesTypeExpression(suchenInOrtslagen)).ToList();
 
             var exactMatches  = new List<OrtLocation>(50);

@@ -155,9 +155,8 @@ namespace Evdania.Kostra.AlvoRio
 		public void WriteValueWithTag(string strTag, DateTime dtValue)
 		{
 			base.WriteStartElement(strTag);
-			// The value is formatted as given, without converting it to UTC, and then the 'Z'
-			// suffix is appended.
-			this.WriteValue(string.Format("{0:yyyy}-{0:MM}-{0:dd}T{0:HH}:{0:mm}:{0:ss}Z", dtValue));
+			// The value is converted to UTC, which the 'Z' suffix states.
+			this.WriteValue(string.Format("{0:yyyy}-{0:MM}-{0:dd}T{0:HH}:{0:mm}:{0:ss}Z", dtValue.ToUniversalTime()));
 			base.WriteEndElement();
 		}
 

@@ -135,11 +135,12 @@ namespace Evdania.Kostra.AlvoRio
 		{
             var dauerstufen = new List<Dauer>();
 
-            // This gives one cumulative duration per interval, for example a width of 5 with 12
-            // intervals gives 5, 10 … 60 minutes.
+            // This gives one cumulative duration per interval on the same spans as the table, for
+            // example a width of 5 with 12 intervals gives 5, 10 … 60 minutes, and 60 minutes in 7
+            // intervals gives 9, 17 … 60 minutes.
             for (int i = 1; i <= _params.AnzahlIntervalle; i++)
             {
-                var dauerstufe = Dauer.Create(i * _params.Intervallbreite);
+                var dauerstufe = Dauer.Create((int)Math.Round(i * (double)_params.Dauer.DauerMinuten / _params.AnzahlIntervalle));
 
                 dauerstufen.Add(dauerstufe);
             }

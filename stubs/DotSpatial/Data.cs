@@ -210,12 +210,22 @@ namespace DotSpatial.Data
     public class DotNetImageProvider
     {
         /// <summary>
-        /// Opens an image file; its bounds are the image's own pixel size until set.
+        /// Opens an image file, placed by its world file (pixel width, two rotations, pixel height, centre of
+        /// the upper-left pixel) when one lies beside it, else by its own pixel size.
         /// </summary>
         public IImageData Open(string fileName)
         {
             var image = new Bitmap(fileName);
-            return new InRamImageData(image) { Bounds = new RasterBounds(image.Height, image.Width, new Extent(0, 0, image.Width, image.Height)) };
+            var extent = new Extent(0, 0, image.Width, image.Height);
+            var worldFile = System.IO.Path.ChangeExtension(fileName, ".tfw");
+            if (System.IO.File.Exists(worldFile))
+            {
+                var w = System.IO.File.ReadAllLines(worldFile).Select(l => double.Parse(l, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                var minX = w[4] - w[0] / 2;
+                var maxY = w[5] - w[3] / 2;
+                extent = new Extent(minX, maxY + w[3] * image.Height, minX + w[0] * image.Width, maxY);
+            }
+            return new InRamImageData(image) { Bounds = new RasterBounds(image.Height, image.Width, extent) };
         }
     }
 }

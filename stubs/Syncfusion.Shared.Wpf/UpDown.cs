@@ -44,9 +44,20 @@ namespace Syncfusion.Windows.Shared
             set => SetValue(ValueProperty, value);
         }
 
-        public double MinValue { get; set; } = double.MinValue;
+        public static readonly DependencyProperty MinValueProperty = DependencyProperty.Register(nameof(MinValue), typeof(double), typeof(UpDown), new PropertyMetadata(double.MinValue));
+        public static readonly DependencyProperty MaxValueProperty = DependencyProperty.Register(nameof(MaxValue), typeof(double), typeof(UpDown), new PropertyMetadata(double.MaxValue));
 
-        public double MaxValue { get; set; } = double.MaxValue;
+        public double MinValue
+        {
+            get => (double)GetValue(MinValueProperty);
+            set => SetValue(MinValueProperty, value);
+        }
+
+        public double MaxValue
+        {
+            get => (double)GetValue(MaxValueProperty);
+            set => SetValue(MaxValueProperty, value);
+        }
 
         public int NumberDecimalDigits { get; set; } = 2;
 

@@ -260,12 +260,12 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
             if (!string.IsNullOrEmpty(this.Bemerkung))
             {
                 string s = "Bemerkung: " + this.Bemerkung;
-                list.Add(s);
+                list.Add(s.Length > 60 ? s.Substring(0, 60) : s);
 
-                // The offset counts from the start of s, which includes the 11-character prefix.
-                // For a 70-character Bemerkung, s has 81 characters and the added entry is its
-                // last 21. Because s is longer than Bemerkung, Substring(60) cannot throw here.
-                if (this.Bemerkung.Length > 60)
+                // A long remark is split after 60 characters of s, which includes the 11-character
+                // prefix. For a 70-character Bemerkung, s has 81 characters: the first line holds
+                // 60 and the added entry the last 21.
+                if (s.Length > 60)
                 {
                     list.Add(s.Substring(60));
                 }
@@ -273,11 +273,10 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
 
             Coordinate zelleMittelpunktGK = GKKFromLAEA(zelle.BerechneterMittelpunktLAEA);
 
-            // string.Concat joins the lines with no separator. The series comment below uses line
-            // breaks instead.
+            // The station comment and the series comment below both hold one line per entry.
             RegenschreiberAdapter regenschreiberAdapter = new RegenschreiberAdapter
             {
-                Kommentar = string.Concat(list),
+                Kommentar = string.Join(Environment.NewLine, list),
                 Name = "ALVORIO 2020",
                 Station = "KDWD",
                 XKoordinate = zelleMittelpunktGK.X,

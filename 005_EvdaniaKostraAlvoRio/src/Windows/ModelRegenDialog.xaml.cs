@@ -294,7 +294,7 @@ namespace Evdania.Kostra.AlvoRio.Windows
             //Adapter mit Metainformationen
             var regenschreiber = new RegenschreiberAdapter
             {
-                Kommentar = string.Concat(kommentare),
+                Kommentar = string.Join(Environment.NewLine, kommentare),
                 Name = "ALVORIO 2020",
                 Station = "KDWD",
                 XKoordinate = m_Koordinate.GKRechtswert,
@@ -303,7 +303,7 @@ namespace Evdania.Kostra.AlvoRio.Windows
             //Adapter mit Intervalldaten
             var regenreiheAdapter = new RegenreiheAdapter();
             // The series adapter gets one comment entry per line. The station adapter above
-            // receives the same entries joined with string.Concat.
+            // receives the same entries, one per line.
             var kommentarText = new StringBuilder();
             foreach (var kommentar in kommentare)
             {

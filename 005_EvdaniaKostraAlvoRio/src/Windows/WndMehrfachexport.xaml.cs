@@ -79,7 +79,11 @@ namespace Evdania.Kostra.AlvoRio.Windows
                     // The token decides the message, not the task outcome. This check must come
                     // before Close: closing raises OnClosing, which cancels the token, so after
                     // Close every run would count as cancelled.
-                    if (!_cancellationTokenSource.IsCancellationRequested)
+                    if (_.IsFaulted)
+                    {
+                        MessageBox.Show($@"Der Mehrfachexport ist fehlgeschlagen: {_.Exception.GetBaseException().Message}");
+                    }
+                    else if (!_cancellationTokenSource.IsCancellationRequested)
                     {
                         Dispatcher.Invoke(Close);
                         MessageBox.Show($@"Der Mehrfachexport in das Verzeichnis {sfd.SelectedPath} wurde erfolgreich durchgeführt.");
@@ -106,7 +110,7 @@ namespace Evdania.Kostra.AlvoRio.Windows
         /// </summary>
         private void CanExecutePrintModelfile(object sender, CanExecuteRoutedEventArgs args)
         {
-            args.CanExecute = true;
+            args.CanExecute = _mehrfachexportViewModel.AtLeastOneExport;
         }
 
         /// <summary>

@@ -214,7 +214,7 @@ namespace Evdania.Kostra.AlvoRio.Windows
         /// </summary>
         private void CanExecutePrintModelfile(object sender, CanExecuteRoutedEventArgs args)
         {
-            args.CanExecute = true;
+            args.CanExecute = _sriViewModel.SRINumeric.HasValue;
         }
 
         /// <summary>
@@ -230,7 +230,7 @@ namespace Evdania.Kostra.AlvoRio.Windows
         /// </summary>
         private void CanCopyToClipboard(object sender, CanExecuteRoutedEventArgs args)
         {
-            args.CanExecute = true;
+            args.CanExecute = _sriViewModel.SRINumeric.HasValue;
         }
 
         /// <summary>

@@ -63,8 +63,12 @@ namespace AlvoRio.Calculation
                 // The depth is split 20/50/30 and spread evenly within each phase. For example, 30
                 // mm over 8/4/12 steps gives 0.75, 3.75 and 0.75 mm per step, which sums back to
                 // 30 mm.
+                // When no step starts inside the peak window, the step that runs into it carries the
+                // peak, and a phase left without steps hands its share to the peak, so the steps
+                // always sum to the depth.
+                if (iSpitzenFrist == 0 && iAilFrist > 0) { iAilFrist--; iSpitzenFrist++; }
                 double valueAnlaufsFrist = (niederschlagswert * 0.20f) / iAilFrist; //Änderung des Niederschlagswerts in der Ansatiegsphase - 20% Regenhoehe
-                double valueSpitzenFrist = (niederschlagswert * 0.5f) / iSpitzenFrist; //Änderung des Niederschlagswerts in der Spitzenphase - 50% Regenhoehe
+                double valueSpitzenFrist = (niederschlagswert * (0.5f + (iAilFrist == 0 ? 0.20f : 0) + (iIntSchritteGesamt - iAilFrist - iSpitzenFrist == 0 ? 0.30f : 0))) / iSpitzenFrist; //Änderung des Niederschlagswerts in der Spitzenphase - 50% Regenhoehe
                 double valueRestFrist = (niederschlagswert * 0.30f) / (iIntSchritteGesamt - iAilFrist - iSpitzenFrist); //Änderung des Niederschlagswerts in der Terminierungsphase - 30% Regenhoehe
 
             // This relies on the phases being contiguous: first iAilFrist steps, then
