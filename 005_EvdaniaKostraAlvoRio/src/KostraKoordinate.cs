@@ -166,7 +166,7 @@ namespace Evdania.Kostra.AlvoRio
                 var laea = neu();
                 var alt = _laea;
                 _laea = laea;
-                if (!_raster.IsValidRasterfeldCoord(RasterZelle.GetKey(Zeile, Spalte)))
+                if (!_raster.IsValidRasterfeldCoord(INDEX_RCKoordinate))
                 {
                     _laea = alt;
                     throw new ArgumentOutOfRangeException(nameof(LAEAKoordinate), $"Die Koordinate {laea.X:0}, {laea.Y:0} liegt außerhalb des KOSTRA-Rasters.");
