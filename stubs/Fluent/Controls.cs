@@ -27,6 +27,12 @@ namespace Fluent
     {
         private readonly ContextMenu _menu = new ContextMenu();
 
+        public DropDownButton()
+        {
+            // The menu is no child of the button, so it takes the button's data context for its items' bindings.
+            _menu.SetBinding(DataContextProperty, new System.Windows.Data.Binding(nameof(DataContext)) { Source = this });
+        }
+
         public ItemCollection Items => _menu.Items;
 
         protected override void OnClick()
