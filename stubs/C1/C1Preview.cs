@@ -17,12 +17,12 @@ namespace C1.C1Preview
     public enum AlignVertEnum { Top, Center, Bottom }
     public enum ImageAlignHorzEnum { Left, Center, Right }
     public enum FlowAlignEnum { Near, Center, Far }
-    public enum StackingRulesEnum { BlockTopToBottom, BlockLeftToRight, InlineLeftToRight, Overlay }
+    public enum StackingRulesEnum { BlockTopToBottom, BlockLeftToRight, Overlay }
     public enum TableSizingModeEnum { Auto, Fixed, Manual, Compress }
     public enum BreakEnum { None, Line, Column, Page }
     public enum DimensionEnum { Width, Height, Percentage }
     public enum LengthBase { Auto }
-    public enum FontHandling { Default, Ignore, EmbedFonts }
+    public enum FontHandling { Default, Ignore }
 
     /// <summary>
     /// A length such as "2.5cm", "9.0mm", "2pt", "parent" or "auto"; Value is the number in its own unit.
@@ -51,13 +51,10 @@ namespace C1.C1Preview
             if (match.Success)
             {
                 Value = double.Parse(match.Groups[1].Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-                Units = match.Groups[2].Value;
             }
         }
 
         public double Value { get; }
-
-        public string Units { get; } = string.Empty;
 
         public static implicit operator Unit(string text) => new Unit(text);
 
@@ -99,9 +96,6 @@ namespace C1.C1Preview
     public class ImageAlignDef
     {
         public ImageAlignHorzEnum AlignHorz { get; set; }
-        public bool StretchHorz { get; set; }
-        public bool StretchVert { get; set; }
-        public bool KeepAspectRatio { get; set; } = true;
     }
 
     public class Style
@@ -136,7 +130,6 @@ namespace C1.C1Preview
         public int ZOrder { get; set; }
         public StackingRulesEnum Stacking { get; set; }
         public BreakEnum BreakBefore { get; set; }
-        public BreakEnum BreakAfter { get; set; }
         public RenderObjectCollection Children { get; } = new RenderObjectCollection();
 
         /// <summary>
@@ -254,8 +247,6 @@ namespace C1.C1Preview
         private readonly Dictionary<int, TableVector> _vectors = new Dictionary<int, TableVector>();
 
         public TableVector this[int index] => _vectors.TryGetValue(index, out var v) ? v : _vectors[index] = new TableVector();
-
-        public int Count => _vectors.Count == 0 ? 0 : _vectors.Keys.Max() + 1;
     }
 
     public class TableVectorGroupCollection

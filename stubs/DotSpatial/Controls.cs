@@ -198,12 +198,7 @@ namespace DotSpatial.Controls
             if (mode == ModifySelectionMode.Replace)
                 _selection.Clear();
             foreach (var feature in features)
-            {
-                if (mode == ModifySelectionMode.Subtract)
-                    _selection.Remove(feature);
-                else
-                    _selection.Add(feature);
-            }
+                _selection.Add(feature);
         }
 
         public void AssignFastDrawnStates()

@@ -43,8 +43,6 @@ namespace DotSpatial.Data
 
         public bool Contains(Envelope envelope) => ToEnvelope().Contains(envelope);
 
-        public bool Intersects(Envelope envelope) => ToEnvelope().Intersects(envelope);
-
         public Envelope ToEnvelope() => new Envelope(MinX, MaxX, MinY, MaxY);
 
         public Extent Copy() => new Extent(MinX, MinY, MaxX, MaxY);
@@ -100,7 +98,6 @@ namespace DotSpatial.Data
         public DataTable DataTable { get; } = new DataTable();
         public IList<IFeature> Features { get; } = new List<IFeature>();
         public ProjectionInfo Projection { get; set; }
-        public string Filename { get; set; }
 
         public Extent Extent => extent ?? UpdatedExtent();
 
@@ -154,7 +151,7 @@ namespace DotSpatial.Data
         /// </summary>
         public IDataSet OpenFile(string fileName)
         {
-            var featureSet = new FeatureSet { Filename = fileName };
+            var featureSet = new FeatureSet();
             var features = Shapefile.ReadAllFeatures(fileName).ToList();
             foreach (var name in features.SelectMany(f => f.Attributes.GetNames()).Distinct())
             {

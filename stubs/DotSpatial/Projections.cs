@@ -24,8 +24,6 @@ namespace DotSpatial.Projections
 
         public CoordinateSystem CoordinateSystem { get; }
 
-        public bool IsLatLon => CoordinateSystem is GeographicCoordinateSystem;
-
         public static ProjectionInfo FromEpsgCode(int epsgCode)
         {
             string wkt;

@@ -6,9 +6,9 @@ using System.Drawing.Drawing2D;
 
 namespace DotSpatial.Symbology
 {
-    public enum ModifySelectionMode { Replace, Append, Subtract }
+    public enum ModifySelectionMode { Replace, Append }
     public enum LabelPlacementMethod { Centroid, InteriorPoint }
-    public enum PointShape { Ellipse, Rectangle, Triangle }
+    public enum PointShape { Ellipse, Rectangle }
     public enum ScaleMode { Symbolic, Geographic, Simple }
     public enum DynamicVisibilityMode { ZoomedIn, ZoomedOut }
 
