@@ -6,6 +6,9 @@ using Evdania.Libs.KOSTRA2020.Core.Enums;
 using Evdania.Libs.KOSTRA2020.Core.Location;
 using Xunit;
 
+// The program's singletons (places, settings, working directory) are shared by all tests.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace AlvoRio.Tests
 {
     public class KOSTRA2020Tests
