@@ -127,11 +127,14 @@ namespace Evdania.Libs.KOSTRA2020
             var jahre = _wiederkehrzeiten.Select(w => Math.Log(w.Jahre)).ToList();
             var (t0, t1, anteilT) = Stuetzstellen(jahre, Math.Log(wiederkehrzeit.Jahre), "Wiederkehrzeit " + wiederkehrzeit);
 
-            double HoeheBei(int d) => zelle.Values[d].hN[t0] + (zelle.Values[d].hN[t1] - zelle.Values[d].hN[t0]) * anteilT;
+            // Der Zuschlag gilt an den Dauerstufen der Tabelle; dazwischen wird der bezuschlagte Wert interpoliert.
+            double HoeheBei(int d)
+            {
+                var h = zelle.Values[d].hN[t0] + (zelle.Values[d].hN[t1] - zelle.Values[d].hN[t0]) * anteilT;
+                return din1986Params == null ? h : din1986Params.Anwenden(h, zelle.Values[d].uc);
+            }
             var hoehe = HoeheBei(d0) + (HoeheBei(d1) - HoeheBei(d0)) * anteilD;
             var uc = anteilD < 0.5 ? zelle.Values[d0].uc : zelle.Values[d1].uc;
-            if (din1986Params != null)
-                hoehe = din1986Params.Anwenden(hoehe, uc);
             return new Niederschlag(dauer, Math.Round(hoehe, 2), uc);
         }
 

@@ -44,6 +44,12 @@ namespace AlvoRio.Tests
             Assert.Equal(ohne.Hoehe, kein.Hoehe);
             Assert.Equal(ohne.Hoehe * 1.2, faktor.Hoehe, 2);
             Assert.Equal(ohne.Hoehe * (1 + ohne.ToleranzwertUC / 100.0), uc.Hoehe, 2);
+
+            // Between table durations (60 and 90 min) the surcharged depth keeps rising.
+            var ucParams = new DIN1986Params { Zuschlag = EDIN1986Zuschlag.ToleranzwertUC };
+            var zehn = Wiederkehrzeit.Create(10);
+            var hoehen = new[] { 60, 70, 75, 90 }.Select(m => Kostra.GetNiederschlagEinzelDIN(Dauer.Create(m), zehn, Zelle, ucParams).Hoehe).ToList();
+            Assert.True(hoehen.Zip(hoehen.Skip(1), (a, b) => b > a).All(x => x), string.Join(" ", hoehen));
         }
 
         [Fact]

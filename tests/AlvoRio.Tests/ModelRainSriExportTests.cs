@@ -117,6 +117,11 @@ namespace AlvoRio.Tests
                 Assert.Equal(Color.Black.ToArgb(), bild.GetPixel(links + 10, 921).ToArgb());
                 Assert.True(bild.GetPixel(links - 5, 921).R > 200);
             }
+
+            // The open class 12 carries no fraction, so its arrow stays inside the picture.
+            var sri = new SRIVIewModel(KOSTRA2020Tests.Kostra, KOSTRA2020Tests.Zelle) { Dauerstufe = 60, Niederschlagshoehe = N(60, 100).Hoehe * 3 };
+            Assert.Equal(12.0, sri.SRINumeric.Value);
+            Assert.NotNull(SRIGraphicsHelper.CreateSRIImage(sri.SRINumeric.Value, false));
         }
 
         [Fact]

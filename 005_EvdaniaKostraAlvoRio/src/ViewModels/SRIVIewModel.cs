@@ -14,12 +14,12 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
     /// Niederschlagshöhe bei ihrer Dauer nach KOSTRA erreicht, eingeordnet in die Klassen 1 bis 12.
     /// SRI 1 bis 6 folgen der Wiederkehrzeit (ab 1, 3, 10, 20, 30 und 50 Jahren), SRI 7 beginnt bei hN(D,100a),
     /// SRI 8 bis 12 beim 1,2-, 1,4-, 1,7-, 2,0- und 2,3-fachen von hN(D,100a). Der Nachkommateil gibt die Lage in
-    /// der Klasse an (logarithmisch in T bzw. linear im Vielfachen).
+    /// der Klasse an (logarithmisch in T bzw. linear im Vielfachen); die offene Klasse 12 hat keinen.
     /// </summary>
     public class SRIVIewModel : INotifyPropertyChanged
     {
         private static readonly double[] WiederkehrzeitGrenzen = { 1, 3, 10, 20, 30, 50, 100 };
-        private static readonly double[] VielfachesGrenzen = { 1.0, 1.2, 1.4, 1.7, 2.0, 2.3, 2.6 };
+        private static readonly double[] VielfachesGrenzen = { 1.0, 1.2, 1.4, 1.7, 2.0, 2.3 };
         private static readonly CultureInfo Kultur = CultureInfo.GetCultureInfo("de-DE");
 
         private readonly KOSTRA2020 _kostra;
@@ -111,8 +111,9 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
                 else
                 {
                     var vielfaches = h / h100;
-                    var i = Enumerable.Range(0, VielfachesGrenzen.Length - 1).Last(k => vielfaches >= VielfachesGrenzen[k]);
-                    var anteil = Math.Min(0.999, (vielfaches - VielfachesGrenzen[i]) / (VielfachesGrenzen[i + 1] - VielfachesGrenzen[i]));
+                    var i = Enumerable.Range(0, VielfachesGrenzen.Length).Last(k => vielfaches >= VielfachesGrenzen[k]);
+                    // Klasse 12 ist nach oben offen und hat keinen Nachkommateil.
+                    var anteil = i == VielfachesGrenzen.Length - 1 ? 0 : (vielfaches - VielfachesGrenzen[i]) / (VielfachesGrenzen[i + 1] - VielfachesGrenzen[i]);
                     SRINumeric = 7 + i + anteil;
                     WiederkehrzeitStr = string.Format(Kultur, "> 100 a ({0:0.00} × hN(100 a))", vielfaches);
                 }

@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="25.0" upper="26.4" symbol="0"/><range lower="26.4" upper="27.8" symbol="1"/><range lower="27.8" upper="29.2" symbol="2"/><range lower="29.2" upper="30.6" symbol="3"/><range lower="30.6" upper="32.0" symbol="4"/></ranges>
+<ranges><range lower="27.0" upper="28.4" symbol="0"/><range lower="28.4" upper="29.8" symbol="1"/><range lower="29.8" upper="31.2" symbol="2"/><range lower="31.2" upper="32.6" symbol="3"/><range lower="32.6" upper="34.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="28.0" upper="29.4" symbol="0"/><range lower="29.4" upper="30.8" symbol="1"/><range lower="30.8" upper="32.2" symbol="2"/><range lower="32.2" upper="33.6" symbol="3"/><range lower="33.6" upper="35.0" symbol="4"/></ranges>
+<ranges><range lower="30.0" upper="31.6" symbol="0"/><range lower="31.6" upper="33.2" symbol="1"/><range lower="33.2" upper="34.8" symbol="2"/><range lower="34.8" upper="36.4" symbol="3"/><range lower="36.4" upper="38.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

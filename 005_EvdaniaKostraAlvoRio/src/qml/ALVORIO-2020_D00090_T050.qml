@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="32.0" upper="33.4" symbol="0"/><range lower="33.4" upper="34.8" symbol="1"/><range lower="34.8" upper="36.2" symbol="2"/><range lower="36.2" upper="37.6" symbol="3"/><range lower="37.6" upper="39.0" symbol="4"/></ranges>
+<ranges><range lower="35.0" upper="36.8" symbol="0"/><range lower="36.8" upper="38.6" symbol="1"/><range lower="38.6" upper="40.4" symbol="2"/><range lower="40.4" upper="42.2" symbol="3"/><range lower="42.2" upper="44.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="41.0" upper="43.0" symbol="0"/><range lower="43.0" upper="45.0" symbol="1"/><range lower="45.0" upper="47.0" symbol="2"/><range lower="47.0" upper="49.0" symbol="3"/><range lower="49.0" upper="51.0" symbol="4"/></ranges>
+<ranges><range lower="47.0" upper="48.8" symbol="0"/><range lower="48.8" upper="50.6" symbol="1"/><range lower="50.6" upper="52.4" symbol="2"/><range lower="52.4" upper="54.2" symbol="3"/><range lower="54.2" upper="56.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="28.0" upper="29.6" symbol="0"/><range lower="29.6" upper="31.2" symbol="1"/><range lower="31.2" upper="32.8" symbol="2"/><range lower="32.8" upper="34.4" symbol="3"/><range lower="34.4" upper="36.0" symbol="4"/></ranges>
+<ranges><range lower="30.0" upper="31.4" symbol="0"/><range lower="31.4" upper="32.8" symbol="1"/><range lower="32.8" upper="34.2" symbol="2"/><range lower="34.2" upper="35.6" symbol="3"/><range lower="35.6" upper="37.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

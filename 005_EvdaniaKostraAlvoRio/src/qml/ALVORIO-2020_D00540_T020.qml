@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="44.0" upper="46.0" symbol="0"/><range lower="46.0" upper="48.0" symbol="1"/><range lower="48.0" upper="50.0" symbol="2"/><range lower="50.0" upper="52.0" symbol="3"/><range lower="52.0" upper="54.0" symbol="4"/></ranges>
+<ranges><range lower="48.0" upper="50.2" symbol="0"/><range lower="50.2" upper="52.4" symbol="1"/><range lower="52.4" upper="54.6" symbol="2"/><range lower="54.6" upper="56.8" symbol="3"/><range lower="56.8" upper="59.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

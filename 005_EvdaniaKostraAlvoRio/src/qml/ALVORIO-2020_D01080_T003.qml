@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="38.0" upper="39.6" symbol="0"/><range lower="39.6" upper="41.2" symbol="1"/><range lower="41.2" upper="42.8" symbol="2"/><range lower="42.8" upper="44.4" symbol="3"/><range lower="44.4" upper="46.0" symbol="4"/></ranges>
+<ranges><range lower="40.0" upper="41.6" symbol="0"/><range lower="41.6" upper="43.2" symbol="1"/><range lower="43.2" upper="44.8" symbol="2"/><range lower="44.8" upper="46.4" symbol="3"/><range lower="46.4" upper="48.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

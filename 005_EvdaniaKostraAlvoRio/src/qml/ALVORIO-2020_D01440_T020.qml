@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="57.0" upper="59.2" symbol="0"/><range lower="59.2" upper="61.4" symbol="1"/><range lower="61.4" upper="63.6" symbol="2"/><range lower="63.6" upper="65.8" symbol="3"/><range lower="65.8" upper="68.0" symbol="4"/></ranges>
+<ranges><range lower="62.0" upper="64.6" symbol="0"/><range lower="64.6" upper="67.2" symbol="1"/><range lower="67.2" upper="69.8" symbol="2"/><range lower="69.8" upper="72.4" symbol="3"/><range lower="72.4" upper="75.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

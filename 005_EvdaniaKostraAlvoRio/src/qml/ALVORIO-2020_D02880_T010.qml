@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="57.0" upper="59.4" symbol="0"/><range lower="59.4" upper="61.8" symbol="1"/><range lower="61.8" upper="64.2" symbol="2"/><range lower="64.2" upper="66.6" symbol="3"/><range lower="66.6" upper="69.0" symbol="4"/></ranges>
+<ranges><range lower="62.0" upper="64.4" symbol="0"/><range lower="64.4" upper="66.8" symbol="1"/><range lower="66.8" upper="69.2" symbol="2"/><range lower="69.2" upper="71.6" symbol="3"/><range lower="71.6" upper="74.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

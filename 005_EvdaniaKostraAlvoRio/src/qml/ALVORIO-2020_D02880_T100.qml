@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="77.0" upper="79.8" symbol="0"/><range lower="79.8" upper="82.6" symbol="1"/><range lower="82.6" upper="85.4" symbol="2"/><range lower="85.4" upper="88.2" symbol="3"/><range lower="88.2" upper="91.0" symbol="4"/></ranges>
+<ranges><range lower="86.0" upper="89.2" symbol="0"/><range lower="89.2" upper="92.4" symbol="1"/><range lower="92.4" upper="95.6" symbol="2"/><range lower="95.6" upper="98.8" symbol="3"/><range lower="98.8" upper="102.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="70.0" upper="72.8" symbol="0"/><range lower="72.8" upper="75.6" symbol="1"/><range lower="75.6" upper="78.4" symbol="2"/><range lower="78.4" upper="81.2" symbol="3"/><range lower="81.2" upper="84.0" symbol="4"/></ranges>
+<ranges><range lower="77.0" upper="79.8" symbol="0"/><range lower="79.8" upper="82.6" symbol="1"/><range lower="82.6" upper="85.4" symbol="2"/><range lower="85.4" upper="88.2" symbol="3"/><range lower="88.2" upper="91.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

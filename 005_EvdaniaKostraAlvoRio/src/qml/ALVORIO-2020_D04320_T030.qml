@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="74.0" upper="76.8" symbol="0"/><range lower="76.8" upper="79.6" symbol="1"/><range lower="79.6" upper="82.4" symbol="2"/><range lower="82.4" upper="85.2" symbol="3"/><range lower="85.2" upper="88.0" symbol="4"/></ranges>
+<ranges><range lower="82.0" upper="85.0" symbol="0"/><range lower="85.0" upper="88.0" symbol="1"/><range lower="88.0" upper="91.0" symbol="2"/><range lower="91.0" upper="94.0" symbol="3"/><range lower="94.0" upper="97.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="85.0" upper="88.2" symbol="0"/><range lower="88.2" upper="91.4" symbol="1"/><range lower="91.4" upper="94.6" symbol="2"/><range lower="94.6" upper="97.8" symbol="3"/><range lower="97.8" upper="101.0" symbol="4"/></ranges>
+<ranges><range lower="96.0" upper="99.4" symbol="0"/><range lower="99.4" upper="102.8" symbol="1"/><range lower="102.8" upper="106.2" symbol="2"/><range lower="106.2" upper="109.6" symbol="3"/><range lower="109.6" upper="113.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

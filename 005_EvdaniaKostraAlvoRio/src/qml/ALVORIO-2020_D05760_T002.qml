@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="52.0" upper="54.2" symbol="0"/><range lower="54.2" upper="56.4" symbol="1"/><range lower="56.4" upper="58.6" symbol="2"/><range lower="58.6" upper="60.8" symbol="3"/><range lower="60.8" upper="63.0" symbol="4"/></ranges>
+<ranges><range lower="53.0" upper="55.4" symbol="0"/><range lower="55.4" upper="57.8" symbol="1"/><range lower="57.8" upper="60.2" symbol="2"/><range lower="60.2" upper="62.6" symbol="3"/><range lower="62.6" upper="65.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="65.0" upper="67.6" symbol="0"/><range lower="67.6" upper="70.2" symbol="1"/><range lower="70.2" upper="72.8" symbol="2"/><range lower="72.8" upper="75.4" symbol="3"/><range lower="75.4" upper="78.0" symbol="4"/></ranges>
+<ranges><range lower="69.0" upper="71.6" symbol="0"/><range lower="71.6" upper="74.2" symbol="1"/><range lower="74.2" upper="76.8" symbol="2"/><range lower="76.8" upper="79.4" symbol="3"/><range lower="79.4" upper="82.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

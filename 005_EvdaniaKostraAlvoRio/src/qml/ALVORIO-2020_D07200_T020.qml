@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="80.0" upper="83.0" symbol="0"/><range lower="83.0" upper="86.0" symbol="1"/><range lower="86.0" upper="89.0" symbol="2"/><range lower="89.0" upper="92.0" symbol="3"/><range lower="92.0" upper="95.0" symbol="4"/></ranges>
+<ranges><range lower="87.0" upper="90.4" symbol="0"/><range lower="90.4" upper="93.8" symbol="1"/><range lower="93.8" upper="97.2" symbol="2"/><range lower="97.2" upper="100.6" symbol="3"/><range lower="100.6" upper="104.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="84.0" upper="87.2" symbol="0"/><range lower="87.2" upper="90.4" symbol="1"/><range lower="90.4" upper="93.6" symbol="2"/><range lower="93.6" upper="96.8" symbol="3"/><range lower="96.8" upper="100.0" symbol="4"/></ranges>
+<ranges><range lower="93.0" upper="96.4" symbol="0"/><range lower="96.4" upper="99.8" symbol="1"/><range lower="99.8" upper="103.2" symbol="2"/><range lower="103.2" upper="106.6" symbol="3"/><range lower="106.6" upper="110.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="90.0" upper="93.2" symbol="0"/><range lower="93.2" upper="96.4" symbol="1"/><range lower="96.4" upper="99.6" symbol="2"/><range lower="99.6" upper="102.8" symbol="3"/><range lower="102.8" upper="106.0" symbol="4"/></ranges>
+<ranges><range lower="100.0" upper="103.6" symbol="0"/><range lower="103.6" upper="107.2" symbol="1"/><range lower="107.2" upper="110.8" symbol="2"/><range lower="110.8" upper="114.4" symbol="3"/><range lower="114.4" upper="118.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="68.0" upper="70.6" symbol="0"/><range lower="70.6" upper="73.2" symbol="1"/><range lower="73.2" upper="75.8" symbol="2"/><range lower="75.8" upper="78.4" symbol="3"/><range lower="78.4" upper="81.0" symbol="4"/></ranges>
+<ranges><range lower="72.0" upper="74.8" symbol="0"/><range lower="74.8" upper="77.6" symbol="1"/><range lower="77.6" upper="80.4" symbol="2"/><range lower="80.4" upper="83.2" symbol="3"/><range lower="83.2" upper="86.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="94.0" upper="97.4" symbol="0"/><range lower="97.4" upper="100.8" symbol="1"/><range lower="100.8" upper="104.2" symbol="2"/><range lower="104.2" upper="107.6" symbol="3"/><range lower="107.6" upper="111.0" symbol="4"/></ranges>
+<ranges><range lower="105.0" upper="108.6" symbol="0"/><range lower="108.6" upper="112.2" symbol="1"/><range lower="112.2" upper="115.8" symbol="2"/><range lower="115.8" upper="119.4" symbol="3"/><range lower="119.4" upper="123.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

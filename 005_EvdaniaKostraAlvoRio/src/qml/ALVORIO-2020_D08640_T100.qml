@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="102.0" upper="105.6" symbol="0"/><range lower="105.6" upper="109.2" symbol="1"/><range lower="109.2" upper="112.8" symbol="2"/><range lower="112.8" upper="116.4" symbol="3"/><range lower="116.4" upper="120.0" symbol="4"/></ranges>
+<ranges><range lower="114.0" upper="118.0" symbol="0"/><range lower="118.0" upper="122.0" symbol="1"/><range lower="122.0" upper="126.0" symbol="2"/><range lower="126.0" upper="130.0" symbol="3"/><range lower="130.0" upper="134.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

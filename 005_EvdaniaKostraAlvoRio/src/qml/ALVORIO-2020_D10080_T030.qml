@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="92.0" upper="95.2" symbol="0"/><range lower="95.2" upper="98.4" symbol="1"/><range lower="98.4" upper="101.6" symbol="2"/><range lower="101.6" upper="104.8" symbol="3"/><range lower="104.8" upper="108.0" symbol="4"/></ranges>
+<ranges><range lower="102.0" upper="105.4" symbol="0"/><range lower="105.4" upper="108.8" symbol="1"/><range lower="108.8" upper="112.2" symbol="2"/><range lower="112.2" upper="115.6" symbol="3"/><range lower="115.6" upper="119.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

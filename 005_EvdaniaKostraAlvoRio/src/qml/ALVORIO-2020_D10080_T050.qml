@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="98.0" upper="101.4" symbol="0"/><range lower="101.4" upper="104.8" symbol="1"/><range lower="104.8" upper="108.2" symbol="2"/><range lower="108.2" upper="111.6" symbol="3"/><range lower="111.6" upper="115.0" symbol="4"/></ranges>
+<ranges><range lower="109.0" upper="112.8" symbol="0"/><range lower="112.8" upper="116.6" symbol="1"/><range lower="116.6" upper="120.4" symbol="2"/><range lower="120.4" upper="124.2" symbol="3"/><range lower="124.2" upper="128.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>

@@ -1,6 +1,6 @@
 <qgis>
 <renderer-v2 type="graduatedSymbol" attr="hN">
-<ranges><range lower="106.0" upper="109.8" symbol="0"/><range lower="109.8" upper="113.6" symbol="1"/><range lower="113.6" upper="117.4" symbol="2"/><range lower="117.4" upper="121.2" symbol="3"/><range lower="121.2" upper="125.0" symbol="4"/></ranges>
+<ranges><range lower="119.0" upper="123.0" symbol="0"/><range lower="123.0" upper="127.0" symbol="1"/><range lower="127.0" upper="131.0" symbol="2"/><range lower="131.0" upper="135.0" symbol="3"/><range lower="135.0" upper="139.0" symbol="4"/></ranges>
 <symbols><symbol name="0"><layer><prop k="color" v="255,255,204,255"/></layer></symbol><symbol name="1"><layer><prop k="color" v="161,218,180,255"/></layer></symbol><symbol name="2"><layer><prop k="color" v="65,182,196,255"/></layer></symbol><symbol name="3"><layer><prop k="color" v="44,127,184,255"/></layer></symbol><symbol name="4"><layer><prop k="color" v="37,52,148,255"/></layer></symbol></symbols>
 </renderer-v2>
 </qgis>
