@@ -5,6 +5,7 @@ using AlvoRio.Data;
 using Evdania.Libs.KOSTRA2020.Core;
 using Evdania.Libs.KOSTRA2020.Core.Enums;
 using Evdania.Libs.KOSTRA2020.Core.Location;
+using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
 
@@ -49,16 +50,10 @@ namespace Evdania.Kostra.Bericht
         }
 
         /// <summary>
-        /// Der Bericht ohne Diagramm und Tabelle: Kopf, Titel, Metadaten und Fußzeile.
+        /// Single-page output is not offered for this report; callers must use MakeDocument.
         /// </summary>
-        public override void CreateEinseitig(string strDateiName)
-        {
-            CreatePageHeader();
-            CreateTitle("Modellregen", string.Empty);
-            CreateMetaData();
-            CreatePageFooter(true);
-            document.Generate();
-            document.Export(strDateiName, ExportProviders.PdfExportProvider);
+        public override void CreateEinseitig(string strDateiName) {
+            throw new NotSupportedException();
         }
 
         protected override void CreateMetaData(bool isToleranzPage = false)

@@ -36,7 +36,6 @@ namespace Evdania.Kostra.Common
         GK,
         Geo,
         ZEILE_SPALTE,
-        INDEX_RC,
-        Wgs84
+        INDEX_RC
     }
 }

@@ -13,16 +13,16 @@ using System.Text.RegularExpressions;
 
 namespace C1.C1Preview
 {
-    public enum AlignHorzEnum { Left, Center, Right, Justify }
-    public enum AlignVertEnum { Top, Center, Bottom }
-    public enum ImageAlignHorzEnum { Left, Center, Right }
-    public enum FlowAlignEnum { Near, Center, Far }
+    public enum AlignHorzEnum { Left, Center, Right }
+    public enum AlignVertEnum { Center, Bottom }
+    public enum ImageAlignHorzEnum { Center }
+    public enum FlowAlignEnum { Center }
     public enum StackingRulesEnum { BlockTopToBottom, BlockLeftToRight, Overlay }
     public enum TableSizingModeEnum { Auto, Fixed, Manual, Compress }
-    public enum BreakEnum { None, Line, Column, Page }
-    public enum DimensionEnum { Width, Height, Percentage }
+    public enum BreakEnum { Page }
+    public enum DimensionEnum { Percentage }
     public enum LengthBase { Auto }
-    public enum FontHandling { Default, Ignore }
+    public enum FontHandling { Ignore }
 
     /// <summary>
     /// A length such as "2.5cm", "9.0mm", "2pt", "parent" or "auto"; Value is the number in its own unit.
@@ -41,7 +41,7 @@ namespace C1.C1Preview
         public Unit(double value, DimensionEnum dimension)
         {
             Value = value;
-            _text = value.ToString(CultureInfo.InvariantCulture) + (dimension == DimensionEnum.Percentage ? "%" : "mm");
+            _text = value.ToString(CultureInfo.InvariantCulture) + "%";
         }
 
         public Unit(string text)
@@ -81,7 +81,6 @@ namespace C1.C1Preview
         public Unit Bottom { get; set; }
         public Unit Left { get; set; }
         public Unit Right { get; set; }
-        public Unit All { set { Top = Bottom = Left = Right = value; } }
     }
 
     public class GridLinesDef
@@ -126,7 +125,6 @@ namespace C1.C1Preview
         public Unit Width { get; set; }
         public Unit Height { get; set; }
         public Unit X { get; set; }
-        public Unit Y { get; set; }
         public int ZOrder { get; set; }
         public StackingRulesEnum Stacking { get; set; }
         public BreakEnum BreakBefore { get; set; }
@@ -180,10 +178,6 @@ namespace C1.C1Preview
     /// </summary>
     public class RenderRichText : RenderText
     {
-        public RenderRichText()
-        {
-        }
-
         public RenderRichText(string text) : base(text)
         {
         }
@@ -191,15 +185,6 @@ namespace C1.C1Preview
 
     public class RenderImage : RenderObject
     {
-        public RenderImage()
-        {
-        }
-
-        public RenderImage(Image image)
-        {
-            Image = image;
-        }
-
         public Image Image { get; set; }
 
         internal override void WriteText(StringBuilder text)
@@ -211,9 +196,7 @@ namespace C1.C1Preview
 
     public class LineCoordinates
     {
-        public Unit X1 { get; set; }
         public Unit Y1 { get; set; }
-        public Unit X2 { get; set; }
         public Unit Y2 { get; set; }
     }
 
@@ -231,7 +214,6 @@ namespace C1.C1Preview
         public int SpanRows { get; set; } = 1;
         public int SpanCols { get; set; } = 1;
         public RenderObject RenderObject { get; set; }
-        public Image Image { get; set; }
     }
 
     public class TableVector
@@ -331,11 +313,11 @@ namespace C1.C1Preview
         public Style Style { get; } = new Style();
         public FontHandling FontHandling { get; set; }
         public System.Drawing.Imaging.EmfType EmfType { get; set; }
-        public bool IsGenerated { get; private set; }
-
+        /// <summary>
+        /// The stand-in lays out no pages; Export writes the document tree as it stands.
+        /// </summary>
         public void Generate()
         {
-            IsGenerated = true;
         }
 
         public void Export(string fileName, Export.ExportProvider provider) => Export(fileName, provider, null, false);

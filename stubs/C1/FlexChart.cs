@@ -1,8 +1,10 @@
 // Stand-in for ComponentOne FlexChart for WPF (C1.WPF.Chart, not served here): a plain WPF control that draws
-// the first series of its items as columns; SaveImage writes a PNG of the requested size.
+// the first series of its items as columns and redraws when they or the Y axis maximum change; SaveImage writes
+// a PNG of the requested size.
 using System;
 using System.Collections;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -17,7 +19,6 @@ namespace C1.Chart
 {
     public enum ElementSizeType
     {
-        Pixel,
         Percentage
     }
 
@@ -32,9 +33,7 @@ namespace C1.WPF.FlexChart
 {
     public enum ChartType
     {
-        Column,
-        Bar,
-        Line
+        Column
     }
 }
 
@@ -56,10 +55,23 @@ namespace C1.WPF.Chart
 
     public class Axis
     {
+        private double? max;
+
+        internal Action Changed;
+
         public bool Reversed { get; set; }
         public string Title { get; set; }
         public double MinorUnit { get; set; }
-        public double? Max { get; set; }
+
+        public double? Max
+        {
+            get => max;
+            set
+            {
+                max = value;
+                Changed?.Invoke();
+            }
+        }
     }
 
     public class ChartOptions
@@ -71,6 +83,11 @@ namespace C1.WPF.Chart
     public class C1FlexChart : FrameworkElement
     {
         private IEnumerable itemsSource;
+
+        public C1FlexChart()
+        {
+            AxisY.Changed = InvalidateVisual;
+        }
 
         public ChartType ChartType { get; set; }
         public string BindingX { get; set; }
@@ -84,10 +101,16 @@ namespace C1.WPF.Chart
             get => itemsSource;
             set
             {
+                if (itemsSource is INotifyCollectionChanged alt)
+                    alt.CollectionChanged -= ItemsChanged;
                 itemsSource = value;
+                if (itemsSource is INotifyCollectionChanged neu)
+                    neu.CollectionChanged += ItemsChanged;
                 InvalidateVisual();
             }
         }
+
+        private void ItemsChanged(object sender, NotifyCollectionChangedEventArgs e) => InvalidateVisual();
 
         protected override void OnRender(DrawingContext dc) => Draw(dc, ActualWidth, ActualHeight);
 

@@ -1,7 +1,8 @@
 // Stand-in for DotSpatial.Controls (not served here). The map control is a renderer and is not rebuilt: this
 // Windows Forms control keeps its layers, extents, function mode and selection, answers the program's calls,
 // forwards mouse input to the active map function, and draws the visible layers plainly (images, outlines,
-// category fills, the selection and labels) so the program can run.
+// category fills, the selection and labels) so the program can run. A layer in a map's layers redraws that map
+// when its visibility or symbology is set.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -17,8 +18,8 @@ using Point = NetTopologySuite.Geometries.Point;
 
 namespace DotSpatial.Controls
 {
-    public enum FunctionMode { None, Select, Pan, ZoomIn, ZoomOut, Info }
-    public enum ActionMode { Always, Never, Prompt }
+    public enum FunctionMode { Select, Pan }
+    public enum ActionMode { Always }
 
     public class GeoMouseArgs : MouseEventArgs
     {
@@ -80,7 +81,23 @@ namespace DotSpatial.Controls
 
     public abstract class MapLayer : IMapLayer, IDynamicVisibility
     {
-        public bool IsVisible { get; set; } = true;
+        private bool isVisible = true;
+
+        /// <summary>
+        /// Redraws what holds the layer; set when the layer is added to layers.
+        /// </summary>
+        internal Action Changed;
+
+        public bool IsVisible
+        {
+            get => isVisible;
+            set
+            {
+                isVisible = value;
+                Changed?.Invoke();
+            }
+        }
+
         public ProjectionInfo Projection { get; set; }
         public abstract Extent Extent { get; }
         public bool UseDynamicVisibility { get; set; }
@@ -90,8 +107,7 @@ namespace DotSpatial.Controls
         /// <summary>
         /// Hidden when dynamic visibility says so for the current view width.
         /// </summary>
-        internal bool IsShownAt(Extent view) => IsVisible && (!UseDynamicVisibility || view == null
-            || (DynamicVisibilityMode == DynamicVisibilityMode.ZoomedIn ? view.Width <= DynamicVisibilityWidth : view.Width >= DynamicVisibilityWidth));
+        internal bool IsShownAt(Extent view) => IsVisible && (!UseDynamicVisibility || view == null || view.Width <= DynamicVisibilityWidth);
 
         internal abstract void Draw(Graphics g, Func<double, double, PointF> toPixel, Extent view);
     }
@@ -172,6 +188,7 @@ namespace DotSpatial.Controls
     public class MapFeatureLayer : MapLayer, IMapFeatureLayer
     {
         private readonly HashSet<IFeature> _selection = new HashSet<IFeature>();
+        private IFeatureScheme symbology;
 
         public MapFeatureLayer(IFeatureSet featureSet)
         {
@@ -179,12 +196,20 @@ namespace DotSpatial.Controls
             Projection = featureSet.Projection;
         }
 
-        public IFeatureScheme Symbology { get; set; }
+        public IFeatureScheme Symbology
+        {
+            get => symbology;
+            set
+            {
+                symbology = value;
+                Changed?.Invoke();
+            }
+        }
+
         public IFeatureSet DataSet { get; }
         public MapLabelLayer LabelLayer { get; set; }
         public bool ShowLabels { get; set; }
         public override Extent Extent => DataSet.Extent;
-        public IEnumerable<IFeature> Selection => _selection;
 
         public void ClearSelection() => _selection.Clear();
 
@@ -233,8 +258,12 @@ namespace DotSpatial.Controls
                     if (symbolizer?.Image != null)
                         g.DrawImage(symbolizer.Image, p.X - size / 2, p.Y - (float)symbolizer.Size.Height, size, (float)symbolizer.Size.Height);
                     else
+                    {
                         using (var brush = new SolidBrush(symbolizer?.Color ?? Color.Black))
                             g.FillEllipse(brush, p.X - size / 2, p.Y - size / 2, size, size);
+                        if (symbolizer?.Outline != null)
+                            g.DrawEllipse(symbolizer.Outline, p.X - size / 2, p.Y - size / 2, size, size);
+                    }
                     continue;
                 }
                 var rings = part is Polygon polygon ? new[] { polygon.ExteriorRing }.Concat(polygon.InteriorRings) : new[] { (LineString)part };
@@ -260,6 +289,7 @@ namespace DotSpatial.Controls
 
     public class LayerCollection : List<IMapLayer>
     {
+        internal Action Changed;
         public IMapFeatureLayer Add(IFeatureSet featureSet)
         {
             var layer = new MapFeatureLayer(featureSet);
@@ -275,12 +305,30 @@ namespace DotSpatial.Controls
         public new IMapLayer Add(IMapLayer layer)
         {
             base.Add(layer);
+            Join(layer);
             return layer;
+        }
+
+        public new void Insert(int index, IMapLayer layer)
+        {
+            base.Insert(index, layer);
+            Join(layer);
+        }
+
+        private void Join(IMapLayer layer)
+        {
+            if (layer is MapLayer mapLayer)
+                mapLayer.Changed = () => Changed?.Invoke();
         }
     }
 
     public class MapGroup : MapLayer
     {
+        public MapGroup()
+        {
+            Layers.Changed = () => Changed?.Invoke();
+        }
+
         public LayerCollection Layers { get; } = new LayerCollection();
 
         public override Extent Extent => null;
@@ -302,10 +350,8 @@ namespace DotSpatial.Controls
 
         public MapFrame(Map map)
         {
-            ParentMap = map;
         }
 
-        public Map ParentMap { get; }
         public int Width { get; set; }
         public int Height { get; set; }
         public Rectangle View { get; set; }
@@ -339,6 +385,7 @@ namespace DotSpatial.Controls
     public class Map : UserControl
     {
         private FunctionMode functionMode;
+        private MapFunction activeFunction;
         private System.Drawing.Point? panStart;
 
         public Map()
@@ -349,6 +396,7 @@ namespace DotSpatial.Controls
                 ViewExtentsChanged?.Invoke(this, e);
                 Invalidate();
             };
+            MapFrame.Changed = Invalidate;
             DoubleBuffered = true;
         }
 
@@ -357,7 +405,6 @@ namespace DotSpatial.Controls
         public ProjectionInfo Projection { get; set; }
         public ActionMode ProjectionModeReproject { get; set; }
         public Extent MaxExtent { get; set; }
-        public MapFunction ActiveFunction { get; private set; }
 
         public Extent ViewExtents
         {
@@ -374,7 +421,7 @@ namespace DotSpatial.Controls
         public event EventHandler<GeoMouseArgs> GeoMouseMove;
         public event EventHandler<ExtentArgs> ViewExtentsChanged;
 
-        public void ActivateMapFunction(MapFunction function) => ActiveFunction = function;
+        public void ActivateMapFunction(MapFunction function) => activeFunction = function;
 
         public void ZoomToUserDefinedMaxExtent()
         {
@@ -405,7 +452,7 @@ namespace DotSpatial.Controls
             base.OnPaint(e);
             MapFrame.View = ClientRectangle;
             MapFrame.Draw(e);
-            ActiveFunction?.OnDraw(e.Graphics);
+            activeFunction?.OnDraw(e.Graphics);
         }
 
         protected override void OnMouseDown(MouseEventArgs e)
@@ -414,7 +461,7 @@ namespace DotSpatial.Controls
             if (FunctionMode == FunctionMode.Pan)
                 panStart = e.Location;
             else
-                ActiveFunction?.OnMouseDown(new GeoMouseArgs(e, this));
+                activeFunction?.OnMouseDown(new GeoMouseArgs(e, this));
         }
 
         protected override void OnMouseMove(MouseEventArgs e)
@@ -423,7 +470,7 @@ namespace DotSpatial.Controls
             var args = new GeoMouseArgs(e, this);
             GeoMouseMove?.Invoke(this, args);
             if (FunctionMode != FunctionMode.Pan)
-                ActiveFunction?.OnMouseMove(args);
+                activeFunction?.OnMouseMove(args);
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
@@ -438,7 +485,7 @@ namespace DotSpatial.Controls
                 panStart = null;
             }
             else
-                ActiveFunction?.OnMouseUp(new GeoMouseArgs(e, this));
+                activeFunction?.OnMouseUp(new GeoMouseArgs(e, this));
         }
     }
 }

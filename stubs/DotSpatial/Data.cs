@@ -15,7 +15,6 @@ namespace DotSpatial.Data
     {
         Unspecified,
         Point,
-        Line,
         Polygon
     }
 
@@ -172,13 +171,9 @@ namespace DotSpatial.Data
     {
         public RasterBounds(int numRows, int numColumns, Extent extent)
         {
-            NumRows = numRows;
-            NumColumns = numColumns;
             Extent = extent;
         }
 
-        public int NumRows { get; }
-        public int NumColumns { get; }
         public Extent Extent { get; }
     }
 

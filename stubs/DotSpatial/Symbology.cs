@@ -10,7 +10,7 @@ namespace DotSpatial.Symbology
     public enum LabelPlacementMethod { Centroid, InteriorPoint }
     public enum PointShape { Ellipse, Rectangle }
     public enum ScaleMode { Symbolic, Geographic, Simple }
-    public enum DynamicVisibilityMode { ZoomedIn, ZoomedOut }
+    public enum DynamicVisibilityMode { ZoomedIn }
 
     public interface IDynamicVisibility
     {
@@ -100,16 +100,11 @@ namespace DotSpatial.Symbology
         public Size2D Size { get; private set; }
         public List<Symbol> Symbols { get; } = new List<Symbol> { new Symbol() };
         public ScaleMode ScaleMode { get; set; }
-        public Color OutlineColor { get; private set; }
-        public double OutlineWidth { get; private set; }
+        internal Pen Outline { get; private set; }
 
         public void SetSize(Size2D size) => Size = size;
 
-        public void SetOutline(Color color, double width)
-        {
-            OutlineColor = color;
-            OutlineWidth = width;
-        }
+        public void SetOutline(Color color, double width) => Outline = new Pen(color, (float)width);
     }
 
     public class LabelSymbolizer
