@@ -14,15 +14,12 @@ namespace DotSpatial.Projections
         private const string Etrs89 = "GEOGCS[\"ETRS89\",DATUM[\"European_Terrestrial_Reference_System_1989\",SPHEROID[\"GRS 1980\",6378137,298.257222101],TOWGS84[0,0,0,0,0,0,0]],PRIMEM[\"Greenwich\",0],UNIT[\"degree\",0.0174532925199433]]";
         private const string Dhdn = "GEOGCS[\"DHDN\",DATUM[\"Deutsches_Hauptdreiecksnetz\",SPHEROID[\"Bessel 1841\",6377397.155,299.1528128],TOWGS84[598.1,73.7,418.2,0.202,0.045,-2.455,6.7]],PRIMEM[\"Greenwich\",0],UNIT[\"degree\",0.0174532925199433]]";
 
-        private ProjectionInfo(int epsgCode, CoordinateSystem coordinateSystem)
+        private ProjectionInfo(CoordinateSystem coordinateSystem)
         {
-            EpsgCode = epsgCode;
             CoordinateSystem = coordinateSystem;
         }
 
-        public int EpsgCode { get; }
-
-        public CoordinateSystem CoordinateSystem { get; }
+        internal CoordinateSystem CoordinateSystem { get; }
 
         public static ProjectionInfo FromEpsgCode(int epsgCode)
         {
@@ -37,7 +34,7 @@ namespace DotSpatial.Projections
                 wkt = Projected($"DHDN / 3-degree Gauss-Kruger zone {epsgCode - 31464}", Dhdn, "Transverse_Mercator", 0, (epsgCode - 31464) * 3, 1, (epsgCode - 31464) * 1000000 + 500000, 0);
             else
                 throw new ArgumentException($"EPSG:{epsgCode} wird nicht unterstützt.", nameof(epsgCode));
-            return new ProjectionInfo(epsgCode, (CoordinateSystem)new CoordinateSystemFactory().CreateFromWkt(wkt));
+            return new ProjectionInfo((CoordinateSystem)new CoordinateSystemFactory().CreateFromWkt(wkt));
         }
 
         private static string Projected(string name, string geogcs, string projection, double lat0, double lon0, double k, double falseEasting, double falseNorthing)

@@ -7,9 +7,9 @@ using System.Drawing.Drawing2D;
 namespace DotSpatial.Symbology
 {
     public enum ModifySelectionMode { Replace, Append }
-    public enum LabelPlacementMethod { Centroid, InteriorPoint }
+    public enum LabelPlacementMethod { Centroid }
     public enum PointShape { Ellipse, Rectangle }
-    public enum ScaleMode { Symbolic, Geographic, Simple }
+    public enum ScaleMode { Geographic }
     public enum DynamicVisibilityMode { ZoomedIn }
 
     public interface IDynamicVisibility
@@ -51,13 +51,11 @@ namespace DotSpatial.Symbology
 
         public LineSymbolizer(Color outlineColor, Color color, double width, DashStyle dashStyle, LineCap cap)
         {
-            OutlineColor = outlineColor;
             Color = color;
             Width = width;
             DashStyle = dashStyle;
         }
 
-        public Color OutlineColor { get; }
         public Color Color { get; }
         public double Width { get; }
         public DashStyle DashStyle { get; }
@@ -90,13 +88,11 @@ namespace DotSpatial.Symbology
         public PointSymbolizer(Color color, PointShape shape, double size)
         {
             Color = color;
-            Shape = shape;
             Size = new Size2D(size, size);
         }
 
         public Image Image { get; }
         public Color Color { get; }
-        public PointShape Shape { get; }
         public Size2D Size { get; private set; }
         public List<Symbol> Symbols { get; } = new List<Symbol> { new Symbol() };
         public ScaleMode ScaleMode { get; set; }

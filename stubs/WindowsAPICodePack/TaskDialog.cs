@@ -10,8 +10,6 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
 {
     public enum TaskDialogResult
     {
-        None,
-        Ok,
         Yes,
         No,
         Cancel,
@@ -20,10 +18,7 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
 
     public enum TaskDialogStandardIcon
     {
-        None,
-        Information,
-        Warning,
-        Error
+        Information
     }
 
     public class TaskDialogHyperlinkClickedEventArgs : EventArgs
@@ -40,11 +35,9 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
     {
         public TaskDialogCommandLink(string name, string text)
         {
-            Name = name;
             Text = text;
         }
 
-        public string Name { get; }
         public string Text { get; }
         public string Instruction { get; set; }
         public bool Default { get; set; }
