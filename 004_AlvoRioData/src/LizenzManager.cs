@@ -225,13 +225,13 @@ namespace AlvoRio.Data
 
         /// <summary>
         /// With an owner window set, the box stays modal to it instead of possibly opening behind
-        /// the main window.
+        /// the main window; it is shown on the window's thread, also when called from another one.
         /// </summary>
         private MessageBoxResult ShowMessage(string text, string caption, MessageBoxButton button, MessageBoxImage image)
         {
             if (OwnerWindow != null)
             {
-                return MessageBox.Show(OwnerWindow, text, caption, button, image);
+                return OwnerWindow.Dispatcher.Invoke(() => MessageBox.Show(OwnerWindow, text, caption, button, image));
             }
             return MessageBox.Show(text, caption, button, image);
         }

@@ -169,12 +169,12 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
         /// </summary>
         void kk_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            NotifyPropertyChanged("KoordinateX");
             _koordinateX = null;
-            NotifyPropertyChanged("KoordinateY");
+            NotifyPropertyChanged("KoordinateX");
             _koordinateY = null;
-            NotifyPropertyChanged("KoordinateXY");
+            NotifyPropertyChanged("KoordinateY");
             _koordinateXY = null;
+            NotifyPropertyChanged("KoordinateXY");
         }
 
         #endregion Constructors

@@ -264,6 +264,15 @@ namespace Evdania.Kostra.AlvoRio.Windows
             }
         }
 
+        private void LbOrte_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // Picking an entry selects it; clearing or refilling a list leaves the chosen location.
+            if (e.AddedItems.Count > 0 && e.AddedItems[0] is Location location && this.DataContext is MainWindowViewModel mVM)
+            {
+                mVM.Location = location;
+            }
+        }
+
         private void MainWindow_OnSizeChanged(object sender, SizeChangedEventArgs e)
         {
             // Refits the map on every size change, including the first layout.
