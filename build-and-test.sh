@@ -6,7 +6,7 @@ dotnet build tests/AlvoRio.Tests/AlvoRio.Tests.csproj -c Release -nologo -v q
 runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 export MONO_IOMAP=all
 set +e
-mono "$runner" tests/AlvoRio.Tests/bin/Release/net48/AlvoRio.Tests.dll -noappdomain -xml /tmp/alvorio-tests.xml
+mono "$runner" tests/AlvoRio.Tests/bin/Release/net48/AlvoRio.Tests.dll -noshadow -xml /tmp/alvorio-tests.xml
 rc=$?
 set -e
 python3 - <<'PY'

@@ -299,7 +299,7 @@ namespace Evdania.Kostra.Bericht
             rt.RowSizingMode = TableSizingModeEnum.Auto;
 
             // Größen der Spalten
-            double widthLeftValue = document.PageLayout.PageSettings.Width.Value - (document.PageLayout.PageSettings.LeftMargin.Value * 10) - (document.PageLayout.PageSettings.RightMargin.Value * 10);
+            double widthLeftValue = document.PageLayout.PageSettings.Width.ConvertUnit(UnitTypeEnum.Mm) - document.PageLayout.PageSettings.LeftMargin.ConvertUnit(UnitTypeEnum.Mm) - document.PageLayout.PageSettings.RightMargin.ConvertUnit(UnitTypeEnum.Mm);
 
             double colFirstWidth = 35.5;
             double colSecondWidth = 2;
@@ -424,7 +424,10 @@ namespace Evdania.Kostra.Bericht
 
             // The whole frame is rendered into the off-screen bitmap b, which is returned; the
             // bitmap fetched from the web-map service is only one layer inside it.
-            mf.Draw(new System.Windows.Forms.PaintEventArgs(Graphics.FromImage(b), Rectangle.Empty));
+            using (Graphics graphics = Graphics.FromImage(b))
+            {
+                mf.Draw(new System.Windows.Forms.PaintEventArgs(graphics, Rectangle.Empty));
+            }
 
             return b;
         }

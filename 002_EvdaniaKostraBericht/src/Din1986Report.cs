@@ -90,8 +90,8 @@ namespace Evdania.Kostra.Bericht
             // 35.5 mm label column and the 2 mm colon column. The pair in columns 3 to 5 then
             // fills the other half. For example, with a 170 mm printable width, width2 = 85 - 2 -
             // 35.5 = 47.5 mm.
-            double width2 = (document.PageLayout.PageSettings.Width.Value - (document.PageLayout.PageSettings.LeftMargin.Value * 10) -                              
-                             (document.PageLayout.PageSettings.RightMargin.Value * 10)) / 2 - spaceDoppelPunkt - width1;
+            double width2 = (document.PageLayout.PageSettings.Width.ConvertUnit(UnitTypeEnum.Mm) - document.PageLayout.PageSettings.LeftMargin.ConvertUnit(UnitTypeEnum.Mm) -                              
+                             document.PageLayout.PageSettings.RightMargin.ConvertUnit(UnitTypeEnum.Mm)) / 2 - spaceDoppelPunkt - width1;
 
             // These widths must match width1 and spaceDoppelPunkt above, or the two halves no
             // longer add up to the printable width.

@@ -65,8 +65,8 @@ namespace Evdania.Kostra.Bericht
             table.Width = Unit.Auto;
             table.ColumnSizingMode = TableSizingModeEnum.Manual;
             table.RowSizingMode = TableSizingModeEnum.Manual;
-            // As in SRIReport, the margins in cm are converted to millimetres like the page width.
-            double pageWidth = document.PageLayout.PageSettings.Width.Value - (document.PageLayout.PageSettings.LeftMargin.Value * 10) - (document.PageLayout.PageSettings.RightMargin.Value * 10);
+            // As in SRIReport, the page width and the margins are converted to millimetres.
+            double pageWidth = document.PageLayout.PageSettings.Width.ConvertUnit(UnitTypeEnum.Mm) - document.PageLayout.PageSettings.LeftMargin.ConvertUnit(UnitTypeEnum.Mm) - document.PageLayout.PageSettings.RightMargin.ConvertUnit(UnitTypeEnum.Mm);
             double breitesenkSpalte = 35.5;
             double breiteklea = 2;
             // Two label/value pairs share the width, so each value column gets half the page minus

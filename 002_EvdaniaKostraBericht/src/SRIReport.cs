@@ -120,10 +120,9 @@ namespace Evdania.Kostra.Bericht
             table.ColumnSizingMode = TableSizingModeEnum.Manual;
             table.RowSizingMode = TableSizingModeEnum.Manual;
 
-            // PageSettings margins are multiplied by 10 here while the width is not, so the
-            // margins are evidently converted to millimetres. The result is the usable width in mm
-            // for the text column.
-            double pageWidth = document.PageLayout.PageSettings.Width.Value - (document.PageLayout.PageSettings.LeftMargin.Value * 10) - (document.PageLayout.PageSettings.RightMargin.Value * 10);
+            // The page width and the margins are converted to millimetres. The result is the usable
+            // width in mm for the text column.
+            double pageWidth = document.PageLayout.PageSettings.Width.ConvertUnit(UnitTypeEnum.Mm) - document.PageLayout.PageSettings.LeftMargin.ConvertUnit(UnitTypeEnum.Mm) - document.PageLayout.PageSettings.RightMargin.ConvertUnit(UnitTypeEnum.Mm);
             double breitesenkSpalte = 40;
             double breiteklea = 5;
             double breite = pageWidth - breiteklea - breitesenkSpalte;
@@ -176,7 +175,7 @@ namespace Evdania.Kostra.Bericht
             table.ColumnSizingMode = TableSizingModeEnum.Manual;
             table.RowSizingMode = TableSizingModeEnum.Manual;
 
-            double pageWidth = document.PageLayout.PageSettings.Width.Value - (document.PageLayout.PageSettings.LeftMargin.Value * 10) - (document.PageLayout.PageSettings.RightMargin.Value * 10);
+            double pageWidth = document.PageLayout.PageSettings.Width.ConvertUnit(UnitTypeEnum.Mm) - document.PageLayout.PageSettings.LeftMargin.ConvertUnit(UnitTypeEnum.Mm) - document.PageLayout.PageSettings.RightMargin.ConvertUnit(UnitTypeEnum.Mm);
             double breitesenkSpalte = 35.5;
             double breiteklea = 5;
             double breite = pageWidth - breiteklea - breitesenkSpalte;

@@ -209,14 +209,14 @@ namespace AlvoRio.Data
                 return "Orte < 100";
             }
             // These special texts are checked before the generic format. With the 15 entries,
-            // Stufe 13 and 14 take them.
+            // Stufe 13 and 14 take them; they name the thresholds 250000 and 500000.
             if (Stufe == NumberOfStufen - 2)
             {
-                return "Orte über 1 Mio";
+                return "Orte über 250.000";
             }
             if (IsHighest)
             {
-                return "Orte über 2 Mio";
+                return "Orte über 500.000";
             }
             // The de-DE culture groups thousands with a dot, so 1000 shows as "Orte über 1.000".
             return string.Format(

@@ -66,8 +66,8 @@ namespace AlvoRio.Data
             else resStream = asm.GetManifestResourceStream("AlvoRio.Data.Images.sri_with_citation.jpg");
             Bitmap sriImage = (Bitmap)Image.FromStream(resStream);
 
-            resStream = asm.GetManifestResourceStream("AlvoRio.Data.Images.arrow.png");
-            Bitmap arrow = (Bitmap)Image.FromStream(resStream);
+            using var arrowStream = asm.GetManifestResourceStream("AlvoRio.Data.Images.arrow.png");
+            using Bitmap arrow = (Bitmap)Image.FromStream(arrowStream);
 
             var left = CalculateArrowLeftOffset(sri, sriImage.Width, arrow.Width, sriRunden);
             // Fixed row of 920 pixels; the base image must be taller than 920 plus the arrow

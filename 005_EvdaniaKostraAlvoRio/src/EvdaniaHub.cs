@@ -32,7 +32,7 @@ namespace Evdania.Kostra.AlvoRio
             EvdaniaHub_SearchUpdateCliExitCodes result = EvdaniaHub_SearchUpdateCliExitCodes.HasntWaitingForResult;
             string forceAsParameter = force ? " --force" : "";
 
-            Process pr = new Process();
+            using Process pr = new Process();
             pr.StartInfo.FileName = FileName;
 
             // An empty path means the registry lookup failed or found no entry.
@@ -93,11 +93,11 @@ namespace Evdania.Kostra.AlvoRio
                 {
                     // A missing key yields null, the following call throws, and the catch leaves
                     // the empty path.
-                    var evdania = Registry.LocalMachine.OpenSubKey(RegEvdaniaGmbH);
+                    using var evdania = Registry.LocalMachine.OpenSubKey(RegEvdaniaGmbH);
 
                     if (evdania.GetSubKeyNames().Contains(RegEvdaniaHub))
                     {
-                        RegistryKey key = Registry.LocalMachine.OpenSubKey(RegEvdaniaGmbH + "\\" + RegEvdaniaHub);
+                        using RegistryKey key = Registry.LocalMachine.OpenSubKey(RegEvdaniaGmbH + "\\" + RegEvdaniaHub);
                         // The stored directory is concatenated without a separator, so it must end
                         // with a backslash.
                         result = key.GetValue(RegValueName)?.ToString() + ExeName;

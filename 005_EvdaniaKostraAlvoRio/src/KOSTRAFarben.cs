@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Xml;
+using Evdania.Kostra.Common;
 using Evdania.Libs.KOSTRA2020.Core;
 
 namespace Evdania.Kostra.AlvoRio
@@ -11,8 +13,8 @@ namespace Evdania.Kostra.AlvoRio
 
 
     /// <summary>
-    /// Reads the colour classes for one duration and return period from a QGIS style file under
-    /// ./qml, relative to the working directory.
+    /// Reads the colour classes for one duration and return period from a QGIS style file in the
+    /// folder qml of the program folder.
     /// </summary>
     public class KOSTRAFarben
     {
@@ -21,7 +23,7 @@ namespace Evdania.Kostra.AlvoRio
             var xmlDoc = new XmlDocument();
             // The return period is zero-padded to three digits, so 5 years gives the suffix
             // _T005.qml.
-            xmlDoc.Load($"./qml/ALVORIO-2020_{dauer.TableName}_T{wiederkehrzeit.Jahre:000}.qml");
+            xmlDoc.Load(Path.Combine(HelperClassGeneral.StartupPath, "qml", $"ALVORIO-2020_{dauer.TableName}_T{wiederkehrzeit.Jahre:000}.qml"));
 
             XmlNode root = xmlDoc.DocumentElement;
             var xnm = new XmlNamespaceManager(xmlDoc.NameTable);

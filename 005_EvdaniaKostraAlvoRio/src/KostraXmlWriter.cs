@@ -88,14 +88,16 @@ namespace Evdania.Kostra.AlvoRio
 			{
 				base.WriteStartElement(strTag);
 				string strValue0 = string.Format(CultureInfo.InvariantCulture, GetFormatString(totalDig, fracDig), dValue);
-				// The value is cut to totalDig + 1 characters (digits plus the point) only if
-				// dropping at most fracDig characters is enough. This is truncation, not rounding.
-				// With totalDig 4 and fracDig 2, 123.456 becomes "123.46" and then "123.4".
-				// 12345.67 stays "12345.67".
-				if ((strValue0.Length > (totalDig + 1)) && (((strValue0.Length - fracDig) <= (totalDig + 1))))
+				// The value is cut to totalDig digits plus the point (and the sign of a negative
+				// value) only if dropping at most fracDig characters is enough; a point left last is
+				// dropped too. This is truncation, not rounding. With totalDig 4 and fracDig 2,
+				// 123.456 becomes "123.46" and then "123.4", -12.346 stays "-12.35", 1234.5 becomes
+				// "1234". 12345.67 stays "12345.67".
+				int maxLength = totalDig + 1 + (strValue0.StartsWith("-") ? 1 : 0);
+				if ((strValue0.Length > maxLength) && (((strValue0.Length - fracDig) <= maxLength)))
 				{
-					// Wird es geprühft, ob der Wert auf totalDig + 1 gekürzt werden kann.
-					strValue0 = strValue0.Substring(0, totalDig + 1);
+					// Wird es geprühft, ob der Wert auf totalDig Ziffern gekürzt werden kann.
+					strValue0 = strValue0.Substring(0, maxLength).TrimEnd('.');
 				}
 				base.WriteValue(strValue0);
 				base.WriteEndElement();

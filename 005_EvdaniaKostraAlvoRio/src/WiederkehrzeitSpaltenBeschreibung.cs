@@ -392,7 +392,7 @@ namespace Evdania.Kostra.AlvoRio
 						style = "BeschreibungHeaderStyle";
 						break;
 					default:
-						style = base.CellStyle;
+						style = base.HeaderStyle;
 						break;
 				}
 				return style;

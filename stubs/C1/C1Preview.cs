@@ -23,6 +23,7 @@ namespace C1.C1Preview
     public enum DimensionEnum { Percentage }
     public enum LengthBase { Auto }
     public enum FontHandling { Ignore }
+    public enum UnitTypeEnum { Mm }
 
     /// <summary>
     /// A length such as "2.5cm", "9.0mm", "2pt", "parent" or "auto"; Value is the number in its own unit.
@@ -32,6 +33,9 @@ namespace C1.C1Preview
         public static readonly Unit Auto = new Unit(LengthBase.Auto);
 
         private readonly string _text;
+
+        // Millimetres per unit of an absolute length ("mm", "cm", "in", "pt"); 0 for relative lengths.
+        private readonly double _millimetres;
 
         public Unit(LengthBase lengthBase)
         {
@@ -51,10 +55,18 @@ namespace C1.C1Preview
             if (match.Success)
             {
                 Value = double.Parse(match.Groups[1].Value.Replace(',', '.'), CultureInfo.InvariantCulture);
+                _millimetres = match.Groups[2].Value switch { "mm" => 1, "cm" => 10, "in" => 25.4, "pt" => 25.4 / 72, _ => 0 };
             }
         }
 
-        public double Value { get; }
+        private double Value { get; }
+
+        /// <summary>
+        /// The length in millimetres, the one unit the reports convert to; a relative length ("auto", "parent",
+        /// percent) cannot be converted.
+        /// </summary>
+        public double ConvertUnit(UnitTypeEnum destUnitType) =>
+            _millimetres > 0 ? Value * _millimetres : throw new InvalidOperationException($"{_text} is no absolute length.");
 
         public static implicit operator Unit(string text) => new Unit(text);
 

@@ -78,7 +78,8 @@ namespace AlvoRio.Tests
         [Fact]
         public void ColourClassesOfTheShippedStyleCoverEveryCellValue()
         {
-            Environment.CurrentDirectory = Path.GetDirectoryName(typeof(CoordinateAndMapTests).Assembly.Location);
+            // The styles are found in the program folder from any working directory.
+            Environment.CurrentDirectory = Path.GetTempPath();
             var dauer = Dauer.Create(60);
             var wkz = Wiederkehrzeit.Create(100);
             var klassen = KOSTRAFarben.GetIntervalle(dauer, wkz);

@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Xml.Linq;
 using AlvoRio.Data.AlvoRio.Data;
 using Evdania.Kostra.AlvoRio;
@@ -75,6 +76,17 @@ namespace AlvoRio.Tests
             Assert.Equal(h * 1.2, HN(xml, 60, "100.0"), 1);
             Assert.Equal(18, xml.Descendants("D").Count());
             Assert.Single(xml.Descendants("Klassenfaktor"));
+
+            // Values cut to their digits: the sign is no digit, and no point is left last.
+            var werte = Path.GetTempFileName();
+            using (var writer = new KostraXmlWriter(werte, Encoding.UTF8))
+            {
+                writer.WriteStartElement("Werte");
+                writer.WriteValueWithTag("v", -12.346, 4, 2);
+                writer.WriteValueWithTag("v", 1234.5, 4, 2);
+                writer.WriteEndElement();
+            }
+            Assert.Equal(new[] { "-12.35", "1234" }, XDocument.Load(werte).Root.Elements("v").Select(v => v.Value));
         }
 
         [Fact]

@@ -317,8 +317,8 @@ namespace Evdania.Kostra.AlvoRio.Map
             }
             else
             {
-                // Relative path, resolved against the process working directory.
-                string brdImage = "Images/Deutschland_LAEA_warped.tif";
+                // The image lies in the program folder, whatever the working directory.
+                string brdImage = Path.Combine(HelperClassGeneral.StartupPath, "Images", "Deutschland_LAEA_warped.tif");
                 var provider = new DotNetImageProvider();
                 var retImage = provider.Open(brdImage);
 

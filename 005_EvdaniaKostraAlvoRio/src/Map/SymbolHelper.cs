@@ -80,7 +80,7 @@ namespace Evdania.Kostra.AlvoRio.Map
         public static IPolygonScheme GetGrenzenSymbology(bool dashed = false)
         {
             IPolygonScheme scheme = new PolygonScheme();
-            var symbolizer = new PolygonSymbolizer(Color.Transparent) { OutlineSymbolizer = new LineSymbolizer(_grenzenColor, 1) };
+            var symbolizer = new PolygonSymbolizer(Color.Transparent) { OutlineSymbolizer = dashed ? new LineSymbolizer(Color.Transparent, _grenzenColor, 1, System.Drawing.Drawing2D.DashStyle.Dash, System.Drawing.Drawing2D.LineCap.NoAnchor) : new LineSymbolizer(_grenzenColor, 1) };
             var category = new PolygonCategory { Symbolizer = symbolizer };
             scheme.AddCategory(category);
 

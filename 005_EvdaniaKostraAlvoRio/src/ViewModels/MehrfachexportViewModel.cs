@@ -179,8 +179,8 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
 
         /// <summary>
         /// Each cell runs all selected exports in a fixed order. Cancellation is checked only after
-        /// a cell is fully done. Exceptions raised outside the per-export try blocks, such as
-        /// during table calculation, stop the whole run.
+        /// a cell is fully done. A failing export, a file that is not written included, stops the
+        /// whole run with its exception, which the window reports.
         /// </summary>
         public void Export(string path, CancellationToken token)
         {
@@ -217,8 +217,8 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
                 StepProgress();
                 if (token.IsCancellationRequested)
                 {
-                    // Returns without calling EndProgress, so ProgressVisibility stays Visible
-                    // after cancelling.
+                    // A cancelled run hides the progress display like a finished one.
+                    EndProgress();
                     return;
                 }
             }
@@ -469,15 +469,18 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
                 report.UmrandungRasterfelder = Properties.Settings.Default.BerichtKarteBreiteUmrandung;
             }
 
-            // Any failure while writing is swallowed, so the run goes on with the next export and
-            // cell and reports nothing.
+            // A failure while writing ends the run: the progress display is hidden and the window
+            // reports the exception.
             try
             {
                 string outfile = ReportFilenameGenerator.GetFileName("pdf", kostraLocationProvider.ZeilenIndex, kostraLocationProvider.SpaltenIndex, null, null, null, isDIN1986: false);
                 report.CreateDreiseitig(Path.Combine(path, outfile));
             }
             catch
-            { }
+            {
+                EndProgress();
+                throw;
+            }
         }
 
         private void DoExportTabelleXML(string path, KOSTRALocationProvider kostraLocationProvider)
@@ -500,16 +503,27 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
                 if (SelectedXMLFormat == EXMLExport.FormatLegacy)
                 {
                     var writer = new AlvoRio2010StyleXMLWriter(tableMittel, kostraLocationProvider, durationsList, periodsList, location: null, din1986Params: din1986Params, description: Bemerkung);
-                    writer.WriteXmlFile(Path.Combine(path, outfile));
+                    if (!writer.WriteXmlFile(Path.Combine(path, outfile)))
+                    {
+                        // The writer has shown why; the run must not count as done.
+                        throw new IOException($"Die Datei {outfile} wurde nicht geschrieben.");
+                    }
                 }
                 else if (SelectedXMLFormat == EXMLExport.FormatKOSTRA2020)
                 {
                     var writer = new AlvoRio2020StyleXMLWriter(tableMittel, kostraLocationProvider, durationsList, periodsList, location: null, din1986Params: din1986Params, description: Bemerkung);
-                    writer.WriteXmlFile(Path.Combine(path, outfile));
+                    if (!writer.WriteXmlFile(Path.Combine(path, outfile)))
+                    {
+                        // The writer has shown why; the run must not count as done.
+                        throw new IOException($"Die Datei {outfile} wurde nicht geschrieben.");
+                    }
                 }
             }
             catch
-            { }
+            {
+                EndProgress();
+                throw;
+            }
         }
 
         private string GetExt(EXMLExport format)
@@ -556,7 +570,10 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
                 report.CreateEinseitig(Path.Combine(path, outfile));
             }
             catch
-            { }
+            {
+                EndProgress();
+                throw;
+            }
         }
 
         private void DoExportDINXML(string path, KOSTRALocationProvider kostraLocationProvider)
@@ -580,16 +597,27 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
                 if (SelectedXMLFormat == EXMLExport.FormatLegacy)
                 {
                     var writer = new AlvoRio2010StyleXMLWriter(table, kostraLocationProvider, durationsList, periodsList, location: null, din1986Params: din1986Params, description: Bemerkung, fromDIN1986Dialog: true);
-                    writer.WriteXmlFile(Path.Combine(path, outfile));
+                    if (!writer.WriteXmlFile(Path.Combine(path, outfile)))
+                    {
+                        // The writer has shown why; the run must not count as done.
+                        throw new IOException($"Die Datei {outfile} wurde nicht geschrieben.");
+                    }
                 }
                 else if (SelectedXMLFormat == EXMLExport.FormatKOSTRA2020)
                 {
                     var writer = new AlvoRio2020StyleXMLWriter(table, kostraLocationProvider, durationsList, periodsList, location: null, din1986Params: din1986Params, description: Bemerkung, fromDIN1986Dialog: true);
-                    writer.WriteXmlFile(Path.Combine(path, outfile));
+                    if (!writer.WriteXmlFile(Path.Combine(path, outfile)))
+                    {
+                        // The writer has shown why; the run must not count as done.
+                        throw new IOException($"Die Datei {outfile} wurde nicht geschrieben.");
+                    }
                 }
             }
             catch
-            { }
+            {
+                EndProgress();
+                throw;
+            }
         }
 
         private KOSTRATabelle GetDINTabelle(KOSTRA2020 kostra, KOSTRALocationProvider kostraLocationProvider, DIN1986Params din1986Params)

@@ -136,7 +136,7 @@ namespace Evdania.Kostra.AlvoRio.Windows
 
             try
             {
-                Image diagram = CreateImage(c1ChartModelregen);
+                using Image diagram = CreateImage(c1ChartModelregen);
                 // The interval width is passed unrounded here; for example, 60 / 7 gives 8.571….
                 bericht.MakeDocument(diagram, dataGridModellregen, saveDialog.FileName, m_parameter.Dauer, m_parameter.Wiederkehrzeit, (double)m_parameter.Dauer.DauerMinuten / m_parameter.AnzahlIntervalle, tbGesamtregenHoehe.Text, cmbModellregentyp.Text);
                 if (MessageBox.Show("Die Datei wurde erstellt.\nSoll die Datei jetzt angezeigt werden?", "Frage",

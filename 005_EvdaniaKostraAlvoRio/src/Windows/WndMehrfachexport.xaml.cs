@@ -76,9 +76,9 @@ namespace Evdania.Kostra.AlvoRio.Windows
             System.Threading.Tasks.Task.Run(() => _mehrfachexportViewModel.Export(sfd.SelectedPath, _cancellationTokenSource.Token)).
                 ContinueWith(_ =>
                 {
-                    // The token decides the message, not the task outcome. This check must come
-                    // before Close: closing raises OnClosing, which cancels the token, so after
-                    // Close every run would count as cancelled.
+                    // A failed export is reported with its cause; otherwise the token decides the
+                    // message. This check must come before Close: closing raises OnClosing, which
+                    // cancels the token, so after Close every run would count as cancelled.
                     if (_.IsFaulted)
                     {
                         MessageBox.Show($@"Der Mehrfachexport ist fehlgeschlagen: {_.Exception.GetBaseException().Message}");

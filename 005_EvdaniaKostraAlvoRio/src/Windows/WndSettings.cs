@@ -485,10 +485,16 @@ namespace Evdania.Kostra.AlvoRio.Windows
                 }
 
                 // Hours may be fractional and are converted before the range check, for example
-                // 1.5 h gives 90 min. The upper bound 10080 is 7 × 24 × 60.
+                // 1.5 h gives 90 min, but they must give whole minutes: 1.01 h (60.6 min) fails.
+                // The upper bound 10080 is 7 × 24 × 60.
                 if (w.DauerUnit == EDauerUnit.Stunde)
                 {
                     minuten *= 60;
+                }
+
+                if (minuten % 1 > 0)
+                {
+                    return "Die Eingabe in Stunden muss ein ganzzahliges Vielfaches von einer Minute ergeben.";
                 }
 
                 if (minuten < Dauer.MIN_DAUER || minuten > 10080)
