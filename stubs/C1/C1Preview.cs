@@ -34,7 +34,7 @@ namespace C1.C1Preview
 
         private readonly string _text;
 
-        // Millimetres per unit of an absolute length ("mm", "cm", "in", "pt"); 0 for relative lengths.
+        // Millimetres per unit of a length in "mm" or "cm", the units the reports convert; else 0.
         private readonly double _millimetres;
 
         public Unit(LengthBase lengthBase)
@@ -55,15 +55,14 @@ namespace C1.C1Preview
             if (match.Success)
             {
                 Value = double.Parse(match.Groups[1].Value.Replace(',', '.'), CultureInfo.InvariantCulture);
-                _millimetres = match.Groups[2].Value switch { "mm" => 1, "cm" => 10, "in" => 25.4, "pt" => 25.4 / 72, _ => 0 };
+                _millimetres = match.Groups[2].Value switch { "mm" => 1, "cm" => 10, _ => 0 };
             }
         }
 
         private double Value { get; }
 
         /// <summary>
-        /// The length in millimetres, the one unit the reports convert to; a relative length ("auto", "parent",
-        /// percent) cannot be converted.
+        /// The length in millimetres, the one unit the reports convert to; other lengths are not converted.
         /// </summary>
         public double ConvertUnit(UnitTypeEnum destUnitType) =>
             _millimetres > 0 ? Value * _millimetres : throw new InvalidOperationException($"{_text} is no absolute length.");
