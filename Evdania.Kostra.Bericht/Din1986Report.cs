@@ -95,13 +95,13 @@ namespace Evdania.Kostra.Bericht
 
             // These widths must match width1 and spaceDoppelPunkt above, or the two halves no
             // longer add up to the printable width.
-            renderTable.Cols[0].Width = (Unit)"35.5mm";
-            renderTable.Cols[1].Width = (Unit)"2.0mm";
-            renderTable.Cols[2].Width = (Unit)$"{width2}mm";
+            renderTable.Cols[0].Width = "35.5mm";
+            renderTable.Cols[1].Width = "2.0mm";
+            renderTable.Cols[2].Width = $"{width2}mm";
 
-            renderTable.Cols[3].Width = (Unit)"35.5mm";
-            renderTable.Cols[4].Width = (Unit)"2.0mm";
-            renderTable.Cols[5].Width = (Unit)$"{width2}mm";
+            renderTable.Cols[3].Width = "35.5mm";
+            renderTable.Cols[4].Width = "2.0mm";
+            renderTable.Cols[5].Width = $"{width2}mm";
 
             // The place row is added only when a location name is given. The rows that follow
             // shift up by one when it is absent.
@@ -148,9 +148,9 @@ namespace Evdania.Kostra.Bericht
             {
                 RenderText text = new RenderText();
                 text.Style.Font = FontUeberschrift3;
-                text.Style.Spacing.Top = (Unit)"0.3cm";
-                text.Style.Spacing.Bottom = (Unit)"0.2cm";
-                text.Width = (Unit)"14.0cm";
+                text.Style.Spacing.Top = "0.3cm";
+                text.Style.Spacing.Bottom = "0.2cm";
+                text.Width = "14.0cm";
                 text.Text = "Die angezeigten Werte enthalten den gewählten Zuschlag auf die SOLNEREX-Ausgangswerte.";
                 document.Body.Children.Add(text);
 
@@ -231,8 +231,8 @@ namespace Evdania.Kostra.Bericht
         {
             RenderText renderText = new RenderText();
             renderText.Style.Font = FontUeberschrift3;
-            renderText.Style.Spacing.Bottom = (Unit)"0.2cm";
-            renderText.Width = (Unit)"parent";
+            renderText.Style.Spacing.Bottom = "0.2cm";
+            renderText.Width = "parent";
             renderText.Style.Font = FontDings;
             renderText.Text = strTitel;
 
@@ -246,17 +246,17 @@ namespace Evdania.Kostra.Bericht
             renderTable.RowSizingMode = TableSizingModeEnum.Compress;
 
             // The columns hold, in order: label, rich text symbol, "=", value, and unit.
-            renderTable.Cols[0].Width = (Unit)"33.5mm";
-            renderTable.Cols[1].Width = (Unit)"7.0mm";
-            renderTable.Cols[2].Width = (Unit)"2.0mm";
-            renderTable.Cols[3].Width = (Unit)"13.0mm";
-            renderTable.Cols[4].Width = (Unit)"65.0mm";
+            renderTable.Cols[0].Width = "33.5mm";
+            renderTable.Cols[1].Width = "7.0mm";
+            renderTable.Cols[2].Width = "2.0mm";
+            renderTable.Cols[3].Width = "13.0mm";
+            renderTable.Cols[4].Width = "65.0mm";
 
             // Four rows are sized even though only rows 0 and 1 are filled. The two empty rows act
             // as spacing after each block.
             for(int i = 0; i < 4; i++)
             {
-                renderTable.Rows[i].Height = (Unit)"4.0mm";
+                renderTable.Rows[i].Height = "4.0mm";
             }
 
             renderTable.Cells[0, 0].Text = strDescr1;
@@ -266,7 +266,7 @@ namespace Evdania.Kostra.Bericht
             renderTable.Cells[0, 2].Text = "=";
             TableCell cell = renderTable.Cells[0, 3];
             cell.Text = strValue1;
-            cell.CellStyle.Padding.Left = (Unit)"2mm";
+            cell.CellStyle.Padding.Left = "2mm";
             renderTable.Cells[0, 4].Text = m_Unit;
 
             renderTable.Cells[1, 0].Text = strDescr2;
@@ -275,7 +275,7 @@ namespace Evdania.Kostra.Bericht
             renderTable.Cells[1, 2].Text = "=";
             TableCell cell2 = renderTable.Cells[1, 3];
             cell2.Text = strValue2;
-            cell2.CellStyle.Padding.Left = (Unit)"2mm";
+            cell2.CellStyle.Padding.Left = "2mm";
             renderTable.Cells[1, 4].Text = m_Unit;
 
             document.Body.Children.Add(renderTable);
@@ -292,23 +292,23 @@ namespace Evdania.Kostra.Bericht
         private void CreateGrunddaten()
         {
             RenderArea renderArea = new RenderArea();
-            renderArea.Style.Spacing.Top = (Unit)"30mm";
-            renderArea.Style.Spacing.Bottom = (Unit)"2mm";
-            renderArea.Style.Spacing.Bottom = (Unit)"5mm";
+            renderArea.Style.Spacing.Top = "30mm";
+            renderArea.Style.Spacing.Bottom = "2mm";
+            renderArea.Style.Spacing.Bottom = "5mm";
             // The Stacking setting is applied to renderArea.
             renderArea.Stacking = StackingRulesEnum.Overlay;
 
             RenderText renderText = new RenderText();
 
             renderText.Style.Font = FontUeberschrift3;
-            renderText.Style.Spacing.Top = (Unit)"0.3cm";
-            renderText.Style.Spacing.Bottom = (Unit)"0.2cm";
-            renderText.Width = (Unit)"parent";
+            renderText.Style.Spacing.Top = "0.3cm";
+            renderText.Style.Spacing.Bottom = "0.2cm";
+            renderText.Width = "parent";
             renderText.Text = "Die ausgewiesenen Regenspenden basieren auf den nachfolgenden Grunddaten:";
             document.Body.Children.Add(renderText);
 
             RenderTable renderTable = new RenderTable();
-            renderTable.Width = (Unit)"14.0cm";
+            renderTable.Width = "14.0cm";
             renderTable.Style.Font = FontTabelle;
             renderTable.Style.TextAlignHorz = AlignHorzEnum.Center;
             renderTable.Style.TextAlignVert = AlignVertEnum.Center;
@@ -467,8 +467,8 @@ namespace Evdania.Kostra.Bericht
             tableLegende.Style.Font = FontStandard;
             tableLegende.ColumnSizingMode = TableSizingModeEnum.Compress;
             tableLegende.RowSizingMode = TableSizingModeEnum.Compress;
-            tableLegende.Cols[0].Width = (Unit)"15.0mm";
-            tableLegende.Cols[1].Width = (Unit)"140.0mm";
+            tableLegende.Cols[0].Width = "15.0mm";
+            tableLegende.Cols[1].Width = "140.0mm";
 
 
 
@@ -476,7 +476,7 @@ namespace Evdania.Kostra.Bericht
             // compress mode.
             for(var i = 0; i < 3; i++)
             {
-                tableLegende.Rows[i].Height = (Unit)"4.0mm";
+                tableLegende.Rows[i].Height = "4.0mm";
 
             }
 

@@ -330,17 +330,17 @@ namespace Evdania.Kostra.Bericht {
         /// Teilt einen String anhand des Trennzeichens.
         /// </summary>
         /// <param name="content">Zu teilender String.</param>
-        /// <param name="paddingChar">Trennzeichen</param>
+        /// <param name="separator">Trennzeichen</param>
         /// <param name="firstPart">Teil vor dem ersten Trennzeichen</param>
         /// <param name="secondPart">Teil nach dem ersten Trennzeichen</param>
         /// <returns>
         /// Wahrheitswert, ob das Teilen erfolgreich war
         /// </returns>
-        private static bool Split(string content, char paddingChar, out string firstPart, out string secondPart) {
+        private static bool Split(string content, char separator, out string firstPart, out string secondPart) {
             bool result = false;
             // Returns false and empty parts when there is no separator; callers then use the whole
             // string.
-            int index = content.IndexOf(paddingChar);
+            int index = content.IndexOf(separator);
             if (index != -1) {
                 result = true;
                 firstPart = content.Substring(0, index);

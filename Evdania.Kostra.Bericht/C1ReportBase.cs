@@ -360,13 +360,13 @@ namespace Evdania.Kostra.Bericht
                 DIN1986Params.Zuschlag !=
                 EDIN1986Zuschlag.KeinZuschlag && !isToleranzPage)
             {
-                RenderText douZuschlag = new RenderText
+                RenderText rtZuschlag = new RenderText
                 {
                     Style = { Font = FontUeberschrift3, Spacing = { Top = "0.3cm", Bottom = "0.2cm" } },
                     Width = "14.0cm",
                     Text = "Die angezeigten Werte enthalten den gewählten Zuschlag auf die SOLNEREX-Ausgangswerte."
                 };
-                document.Body.Children.Add(douZuschlag);
+                document.Body.Children.Add(rtZuschlag);
                 // The single-space text is a spacer that keeps the following content clear of the
                 // note.
                 document.Body.Children.Add(new RenderText {Text = " "});
