@@ -52,8 +52,7 @@ namespace AlvoRio.Data
 
             // Centres the arrow horizontally; for example, interval (256,336) at width 922,
             // rounded, arrow width 20 gives 256+40-10=286.
-            var res = (int)(leftPos + offset - (arrowWidth / 2d) + additionalOffsetByRounding);
-            return res;
+            return (int)(leftPos + offset - (arrowWidth / 2d) + additionalOffsetByRounding);
         }
         public static System.Drawing.Image CreateSRIImage(double sri, bool sriRunden, bool withCitation = false)
         {

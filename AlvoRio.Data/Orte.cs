@@ -39,8 +39,7 @@ namespace AlvoRio.Data
         {
             Assembly thisExe = System.Reflection.Assembly.GetExecutingAssembly();
             string resname = "AlvoRio.Data.Resources.orte.dat";
-            System.IO.Stream stream = null;
-            using (stream = thisExe.GetManifestResourceStream(resname))
+            using (var stream = thisExe.GetManifestResourceStream(resname))
             {
                 var textReader = new CSVReader(stream);
                 textReader.Separator = CSVReader.SeparatorType.SEMICOLON;
