@@ -251,14 +251,11 @@ namespace Evdania.Kostra.AlvoRio
         /// </summary>
         public EvdaniaHeaderDescripition CreateHeaderDescription()
         {
-            var us = Wiederkehrzeiten.Select(Wiederkehrzeit.Create);
-            AddWiederkehrzeiten(us);
+            AddWiederkehrzeiten(Wiederkehrzeiten.Select(Wiederkehrzeit.Create));
 
             var hd = new EvdaniaHeaderDescripition();
             hd.AddColumnDescription("Dauerstufe", typeof(string), string.Empty, null, 12, "DauerStyle", "DauerHeaderStyle");
-            // The cast fails at enumeration unless WiederkehrzeitSpaltenBeschreibung is a
-            // EvdaniaColumnDescripition.
-            hd.AddRange(SpaltenBeschreibungen.Cast<EvdaniaColumnDescripition>());
+            hd.AddRange(SpaltenBeschreibungen);
             return hd;
         }
 

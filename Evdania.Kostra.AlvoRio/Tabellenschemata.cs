@@ -50,8 +50,7 @@ namespace Evdania.Kostra.AlvoRio
                 stream.Seek(0, SeekOrigin.Begin);
 
                 sr = new StreamReader(stream);
-                string result = sr.ReadToEnd();
-                return result;
+                return sr.ReadToEnd();
             }
             finally
             {

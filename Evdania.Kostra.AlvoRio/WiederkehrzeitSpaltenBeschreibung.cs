@@ -313,8 +313,7 @@ namespace Evdania.Kostra.AlvoRio
 			{
 				// The header is the group description, a space, and the return period's string
 				// form.
-				var text = global::AlvoRio.Data.EnumConversion.GetGruppenBeschreibung(Gruppe, true) + " " + Wiederkehrzeit.Create(WKZ);
-				return text;
+				return global::AlvoRio.Data.EnumConversion.GetGruppenBeschreibung(Gruppe, true) + " " + Wiederkehrzeit.Create(WKZ);
 			}
 		}
 

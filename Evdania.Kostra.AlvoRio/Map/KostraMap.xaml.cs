@@ -747,8 +747,7 @@ namespace Evdania.Kostra.AlvoRio.Map
                         break;
 
                     case MapViewModel.MapControlActionType.NewLocation:
-                        var huh = mca.ActionData as Location;
-                        GoToLocation(huh);
+                        GoToLocation(mca.ActionData as Location);
                         break;
 
                     case MapViewModel.MapControlActionType.ToggleKOSTRAFarbkarten:
@@ -915,13 +914,12 @@ namespace Evdania.Kostra.AlvoRio.Map
         #region ZoomFit
         private int MapCurrentZoomValueToZoomIdx()
         {
-            var curZ = ZoomZoom();
+            var curZ = GetCurrentZoomValue();
 
             var minHDelta = ZoomStufen.Min(n => Math.Abs(curZ - n));
             var closest = ZoomStufen.First(n => Math.Abs(curZ - n) == minHDelta);
 
-            var idx = Array.IndexOf(ZoomStufen, closest);
-            return idx;
+            return Array.IndexOf(ZoomStufen, closest);
         }
 
         public void SetZoomToMin()
@@ -981,11 +979,9 @@ namespace Evdania.Kostra.AlvoRio.Map
             Map.ZoomToUserDefinedMaxExtent();
         }
 
-        private double ZoomZoom()
+        private double GetCurrentZoomValue()
         {
-            var z = 1.0;
-
-            return z;
+            return 1.0;
         }
         #endregion
 

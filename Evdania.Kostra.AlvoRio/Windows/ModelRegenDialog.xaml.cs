@@ -390,7 +390,7 @@ namespace Evdania.Kostra.AlvoRio.Windows
 
         private void btHilfe_Click(object sender, RoutedEventArgs e)
         {
-            Common.Help.Instance.ShowHelp((int)HelpContext.Windows_ModellRegen);
+            Common.Help.Instance.ShowHelp(HelpContext.Windows_ModellRegen);
         }
 
         [DllImport("user32.dll")]

@@ -151,8 +151,8 @@ namespace Evdania.Kostra.AlvoRio.Windows
             {
                 foreach (var wkz in Wiederkehrzeit.DEFAULT_WIEDERKEHRZEITEN_41)
                 {
-                    var double_din1986 = kostra.GetNiederschlagEinzelDIN(dauer, wkz, kostraLocationProvider, _din1986params);
-                    tabelle.Add(dauer, wkz, double_din1986);
+                    var niederschlagDin1986 = kostra.GetNiederschlagEinzelDIN(dauer, wkz, kostraLocationProvider, _din1986params);
+                    tabelle.Add(dauer, wkz, niederschlagDin1986);
                 }
             }
 
