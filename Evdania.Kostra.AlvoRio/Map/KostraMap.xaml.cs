@@ -838,20 +838,20 @@ namespace Evdania.Kostra.AlvoRio.Map
             _evdaniaSelectFunction.WindowSelect = true;
         }
 
-        private void ZoomFitBULA(dynamic item2)
+        private void ZoomFitBULA(dynamic actionData)
         {
             // ActionData is read dynamically. Its Bundesland member must convert to string.
-            dynamic bundesland = item2.Bundesland;
+            dynamic bundesland = actionData.Bundesland;
             string bula = (string)bundesland;
 
             ZoomFitBULA(bula);
         }
 
-        private void ToggleKostraKartenthema(dynamic item2)
+        private void ToggleKostraKartenthema(dynamic actionData)
         {
             // Kartenthema must match one of the labels exactly, umlauts included. Other values do
             // nothing.
-            var kartenthema = (string)item2.Kartenthema;
+            var kartenthema = (string)actionData.Kartenthema;
 
             switch (kartenthema)
             {

@@ -392,12 +392,12 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
             else
             {
                 // Vorhandene Selektion auf Multiselektion setzen
-                MultirasterLocation newLocation1 = this.Location as MultirasterLocation;
-                if (newLocation1 != null)
+                MultirasterLocation currentMultiLocation = this.Location as MultirasterLocation;
+                if (currentMultiLocation != null)
                 {
                     // The existing multi selection is copied, so the current Location remains
                     // unchanged when the limit check below rejects the result.
-                    multiLocation = new MultirasterLocation(newLocation1);
+                    multiLocation = new MultirasterLocation(currentMultiLocation);
                 }
                 else
                 {
