@@ -557,7 +557,7 @@ namespace Evdania.Kostra.AlvoRio
 
         private void btHilfe_Click(object sender, RoutedEventArgs e)
         {
-            Common.Help.Instance.ShowHelp(600);
+            Common.Help.Instance.ShowHelp(Common.HelpIds.RegenstatsitikDialog);
         }
 
         protected override void OnSourceInitialized(EventArgs e)

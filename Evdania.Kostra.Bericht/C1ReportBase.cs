@@ -476,7 +476,7 @@ namespace Evdania.Kostra.Bericht
         /// default of 1 this gives 8000, so the extent is 16000 wide and shows a 3 x 3 block of
         /// cells with a margin.
         /// </summary>
-        private int BreiteUmrandung => this.UmrandungRasterfelder * 5000 + 2500 + 500;
+        private int BreiteUmrandung => this.UmrandungRasterfelder * RasterZelle.CellWidth + RasterZelle.CellWidth / 2 + 500;
 
         private void PrepareKartenausschnitt()
         {

@@ -951,7 +951,7 @@ namespace Evdania.Kostra.AlvoRio.ViewModels
 
         public void mnuHilfeIndex_Click()
         {
-            Help.Instance.ShowHelp(200);
+            Help.Instance.ShowHelp(HelpIds.Hauptdialog);
         }
 
         public void mnuExtrasEinstellungen_Click()

@@ -464,7 +464,7 @@ namespace Evdania.Kostra.AlvoRio.Windows
         #region Hilfefunktionen
         private void btHilfe_Click(object sender, RoutedEventArgs e)
         {
-            Help.Instance.ShowHelp(650);
+            Help.Instance.ShowHelp(HelpIds.RegenDIN1986Dialog);
         }
         #endregion
 

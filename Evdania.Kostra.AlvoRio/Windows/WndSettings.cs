@@ -879,7 +879,7 @@ namespace Evdania.Kostra.AlvoRio.Windows
 
         private void btHilfe_Click(object sender, RoutedEventArgs e)
         {
-            Help.Instance.ShowHelp(500);
+            Help.Instance.ShowHelp(HelpIds.EintellungenDialog);
         }
 
         private void ListBoxItem_Selected(object sender, RoutedEventArgs e) { }
